@@ -14,7 +14,7 @@ namespace SampleForBulkImport
         /// One deducted-amount line per employee. Equals and GetHashCode both use all five
         /// properties, so either can key a dictionary or set consistently.
         /// </summary>
-        public struct ImportChapterVIA
+        public partial struct ImportChapterVIA
         {
             public int SerialNo { get; set; }            
             public int SalarySectionID { get; set; }
@@ -111,7 +111,7 @@ namespace SampleForBulkImport
         /// One tax-saving investment detail row. It defines no Equals or GetHashCode of its own, so
         /// comparisons fall back to the default field-by-field value equality of structs.
         /// </summary>
-        public struct ImportCVIA80C
+        public partial struct ImportCVIA80C
         {
             public string ReferenceNo { get; set; }
             public int BranchID { get; set; }

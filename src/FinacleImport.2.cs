@@ -85,10 +85,6 @@ namespace SampleForBulkImport
         private FieldInfo countryCodeField = new FieldInfo { StartIndex = 313, Length = 2 };
         private FieldInfo nonTDSUIN = new FieldInfo { StartIndex = 318, Length = 10 };
 
-        /// <summary>
-        /// Required designer variable.
-        /// </summary>
-        private IContainer components = null;
 
         public FinacleImport()
         {

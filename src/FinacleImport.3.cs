@@ -452,7 +452,7 @@ namespace SampleForBulkImport
                             {
                                 // Senior citizen values map N = 0, SC = 1 and VSC = 2.
                                 if (value.Trim().ToUpper() == "N" || value.Trim().ToUpper() == "SC" || value.Trim().ToUpper() == "VSC")
-                                    inc.SeniorCitizen = value.Trim().ToUpper() == "SC" ? (SeniorCitizen)1 : value.Trim().ToUpper() == "VSC" ? (SeniorCitizen)2 : (SeniorCitizen)0;
+                                    inc.SeniorCitizen = (int)(value.Trim().ToUpper() == "SC" ? (SeniorCitizen)1 : value.Trim().ToUpper() == "VSC" ? (SeniorCitizen)2 : (SeniorCitizen)0);
                                 else
                                 {
                                     HasError = true;
@@ -902,7 +902,7 @@ namespace SampleForBulkImport
                             // PAN) get non-deduction reason 3.
                             if (!isExistingPan && inc.TaxDeducted > 0)
                             {
-                                inc.NonDedReason = (TDSNonDeductionReasons)3;
+                                inc.NonDedReason = (int)(TDSNonDeductionReasons)3;
                             }
                             // Every row is added, including rows with errors. Nothing is saved
                             // while HasError is set.

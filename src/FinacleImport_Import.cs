@@ -36,13 +36,8 @@ namespace SampleForBulkImport
         static int batchCountSalary = 1000;
         public partial struct ImportChapterVIA
         {
-            public int SerialNo { get; set; }
             public string ReferenceNo { get; set; }
             public int BranchID { get; set; }
-            public int SalarySectionID { get; set; }
-            public double GrossAmount { get; set; }
-            public double QualifyingAmount { get; set; }
-            public double DeductibleAmount { get; set; }
         }
         #endregion
 
@@ -496,14 +491,6 @@ namespace SampleForBulkImport
 
         #endregion
 
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing && (components != null))
-            {
-                components.Dispose();
-            }
-            base.Dispose(disposing);
-        }
 
         private void InitializeComponent()
         {

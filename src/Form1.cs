@@ -29,66 +29,6 @@ namespace SampleForBulkImport
             public int Length;
         }
 
-        private sealed partial class cz
-        {
-            /// <summary>
-            /// Builds a deductee entry from one declaration line, including the STD code and phone
-            /// number. The row number comes from the counter i, which moves on by one per call, so
-            /// calls must run in the order rows are to be numbered. CustomerID is upper-cased, so a
-            /// null CustomerID throws NullReferenceException.
-            /// </summary>
-            public co<int, string, int, string, string, string, string, int, string, string, string, string, string, int, string, string, string, string, string> CreateDeducteeWithPhone(Jalsano.TDS.BusinessObjects.Form15GH.Form15HBasic line)
-            {
-                // Post-increment: this call gets the current value of i and the next call gets one
-                // more.
-                int rowNo = i++;
-                return new co<int, string, int, string, string, string, string, int, string, string, string, string, string, int, string, string, string, string, string>(rowNo, line.BranchCode, line.BranchID, line.CustomerID.ToUpper(), line.AssesseeName, line.AssesseePAN, "", 2, line.FlatDoorNo, line.PremisesName, line.RoadOrStreet, line.LocalityOrArea, line.CityOrTownOrDistrict, line.StateCode, line.PinCode, line.STDCode, line.PhoneNo, line.EmailID, line.MobileNo);
-            }
-
-            /// <summary>
-            /// Builds the Form 15G detail for one line. The deductee ID comes from the DataRow, not
-            /// the line, so the row must already hold a DEDUCTEEID value; Field&lt;int&gt; throws
-            /// if that column is missing or DBNull. The first value is always 0, and the timestamp
-            /// is the time this record is built, not the declaration date.
-            /// </summary>
-            public cx<int, int, int, int, int, string, string, int, int, int, int, int, string, System.DateTime, int, System.DateTime, System.DateTime, int> CreateForm15GDetail(Jalsano.TDS.BusinessObjects.Form15GH.Form15HBasic list, DataRow add)
-            {
-                return new cx<int, int, int, int, int, string, string, int, int, int, int, int, string, System.DateTime, int, System.DateTime, System.DateTime, int>(0, System.Data.DataRowExtensions.Field<int>(add, "DEDUCTEEID"), list.BranchID, this.QuarterValue, list.Status, list.ResStatus, list.TaxAssessedFlag, list.LatestAsstYR, list.EstimatedINC, list.EstimatedTotalIncPY, list.TotalNoOfForm15H, list.AggregateAMTForm15H, list.UniqueIDNumber, list.DeclarationDate, list.AmtToIncPaid, list.DateIncPaid, System.DateTime.Now, 2);
-            }
-
-            /// <summary>
-            /// Same shape as the 15G builder, but it carries the assessee's date of birth where
-            /// that one carries Status and ResStatus. The same DEDUCTEEID precondition applies.
-            /// </summary>
-            public cy<int, int, int, int, System.DateTime, string, int, int, int, int, int, string, System.DateTime, int, System.DateTime, System.DateTime, int> CreateForm15HDetail(Jalsano.TDS.BusinessObjects.Form15GH.Form15HBasic list, DataRow add)
-            {
-                return new cy<int, int, int, int, System.DateTime, string, int, int, int, int, int, string, System.DateTime, int, System.DateTime, System.DateTime, int>(0, System.Data.DataRowExtensions.Field<int>(add, "DEDUCTEEID"), list.BranchID, this.QuarterValue, list.AssesseeDOB, list.TaxAssessedFlag, list.LatestAsstYR, list.EstimatedINC, list.EstimatedTotalIncPY, list.TotalNoOfForm15H, list.AggregateAMTForm15H, list.UniqueIDNumber, list.DeclarationDate, list.AmtToIncPaid, list.DateIncPaid, System.DateTime.Now, 2);
-            }
-        }
-        /// <summary>
-        /// Numbers deductee entries from its own rowIndex counter, which is kept apart from i.
-        /// </summary>
-        private sealed class DeducteeProjection
-        {
-            public cz outerScope;
-
-            /// <summary>
-            /// Starts at 0 unless set, so the first entry built gets row number 0.
-            /// </summary>
-            public int rowIndex;
-            public DeducteeProjection()
-            {
-            }
-            /// <summary>
-            /// Same as CreateDeducteeWithPhone but without the STD code and phone number.
-            /// CustomerID must be non-null here too.
-            /// </summary>
-            public cj<int, string, int, string, string, string, string, int, string, string, string, string, string, int, string, string, string> CreateDeductee(Jalsano.TDS.BusinessObjects.Form15GH.Form15HBasic line)
-            {
-                int rowNo = rowIndex++;
-                return new cj<int, string, int, string, string, string, string, int, string, string, string, string, string, int, string, string, string>(rowNo, line.BranchCode, line.BranchID, line.CustomerID.ToUpper(), line.AssesseeName, line.AssesseePAN, "", 2, line.FlatDoorNo, line.PremisesName, line.RoadOrStreet, line.LocalityOrArea, line.CityOrTownOrDistrict, line.StateCode, line.PinCode, line.EmailID, line.MobileNo);
-            }
-        }
         /// <summary>
         /// Predicates that test branches and composite keys against the branchCode, refNo and PAN
         /// set on this instance. Set all three before using them.
