@@ -492,6 +492,7 @@ namespace SampleForBulkImport
                                     HasError = true;
                                     errorList.Add(CreateErrorF15GH(i + 1, "Basic", (j + 1).ToString(), "Specify Valid Financial Year"));
                                 }
+                                objForm15HBasic.AssessmentYear = TORRELIA_Fin_Year;
 
                                 #endregion
 
@@ -1542,6 +1543,7 @@ namespace SampleForBulkImport
                 else
                 {
                     #region Import Batch
+                    Form15HBasicList.ForEach(b => b.TDSSection = Form15HIncomeList.Where(n => n.BranchCode == b.BranchCode && n.CustomerID == b.CustomerID).Select(n => n.SectionName).FirstOrDefault() ?? string.Empty);
                     for (int intLoopCounter = 0; intLoopCounter < CSVFilenames.Length; intLoopCounter++)
                     {
                         #region Import Form15H Basic Detail

@@ -273,10 +273,12 @@ namespace Jalsano.TDS.BusinessObjects.Form15GH
         public int AmountPaid { get { return AmtToIncPaid; } set { AmtToIncPaid = value; } }
         public int EstimateTotalIncome { get { return EstimatedTotalIncPY; } set { EstimatedTotalIncPY = value; } }
 
-        // Not in the 15G/15H files.
-        public int DeducteeCode { get; set; } = 2;
+        // Set by ImportForm15GH from the year column and from the customer's income lines.
         public string AssessmentYear { get; set; } = "";
         public string TDSSection { get; set; } = "";
+
+        // Not in the 15G/15H files.
+        public int DeducteeCode { get; set; } = 2;
         public string SpecifiedPerson { get; set; } = "";
         public string AddressAsPerBank { get; set; } = "";
         public string PANAsPerBank { get; set; } = "";
