@@ -16,14 +16,13 @@ namespace SqlServerStub
                     .Select(b => new object[] { b["BRANCHCODE"], MaxNoPan(deductees[b.I("BRANCHID")]) }));
             });
 
+            // @ISDEDUCTEE 1: customers with a NONEMPLOYEE row; 0: every deductee but employees (includes new, unlinked rows).
             Register("USP_TDS_GetAllDeducteeBasedOnPanAndBranch", (s, a) =>
             {
                 var branches = s.BranchesIn(a.Set("@BRANCHCODES"), false).ToDictionary(b => b.I("BRANCHID").Value);
                 var pans = a.Set("@PANSTRING");
-                var linked = a.Bool("@ISDEDUCTEE") ? s.Linked("NONEMPLOYEE") : null;
-                return Read("BRANCHCODE:s, DEDUCTEENAME:s, PAN:s, DEDUCTEEID:i", s.All("DEDUCTEE")
-                    .Where(d => d.I("BRANCHID") != null && branches.ContainsKey(d.I("BRANCHID").Value) && pans.Contains(Key(d.S("PAN")))
-                                && (linked == null || linked.Contains(d.I("DEDUCTEEID").Value)))
+                return Read("BRANCHCODE:s, DEDUCTEENAME:s, PAN:s, DEDUCTEEID:i", s.Flagged(a.Bool("@ISDEDUCTEE"), "NONEMPLOYEE", "EMPLOYEE")
+                    .Where(d => d.I("BRANCHID") != null && branches.ContainsKey(d.I("BRANCHID").Value) && pans.Contains(Key(d.S("PAN"))))
                     .Select(d => new[] { branches[d.I("BRANCHID").Value]["BRANCHCODE"], Text(d["DEDUCTEENAME"]), Text(d["PAN"]), d["DEDUCTEEID"] }));
             });
 
