@@ -1,0 +1,162 @@
+using System;
+using System.ComponentModel;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+
+namespace SampleForBulkImport.Tests
+{
+    // A message box seen on screen (Mono shows MessageBox as a Form of type MessageBox+MessageBoxForm).
+    public sealed class Box
+    {
+        internal Form Form;
+        public string Text;
+        public string Caption;
+        public override string ToString() => Caption + ": " + Text;
+    }
+
+    // The form created as Program.Main does, running on its own UI thread; all waits throw TimeoutException.
+    public sealed class FormDriver : IDisposable
+    {
+        static readonly Type BoxType = typeof(MessageBox).GetNestedType("MessageBoxForm", BindingFlags.NonPublic);
+        static readonly object Once = new object();
+        static bool styled;
+        readonly Thread thread;
+        readonly ManualResetEventSlim shown = new ManualResetEventSlim();
+
+        public FinacleImport Form { get; private set; }
+
+        // Starts the form and waits until it is shown (its Load has set the title).
+        public FormDriver(int seconds = 60)
+        {
+            lock (Once)
+                if (!styled)
+                {
+                    Application.EnableVisualStyles();
+                    Application.SetCompatibleTextRenderingDefault(false);
+                    styled = true;
+                }
+            thread = new Thread(() =>
+            {
+                Form = new FinacleImport();
+                Form.Shown += (s, e) => shown.Set();
+                Application.Run(Form);
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.IsBackground = true;
+            thread.Start();
+            if (!shown.Wait(seconds * 1000))
+                throw new TimeoutException("Form not shown; open box: " + FindBox());
+        }
+
+        // Runs code on the UI thread (a modal box open there still lets it run).
+        public T Invoke<T>(Func<T> func, int seconds = 300)
+        {
+            var r = Form.BeginInvoke(func);
+            if (!r.AsyncWaitHandle.WaitOne(seconds * 1000))
+                throw new TimeoutException("UI thread busy");
+            return (T)Form.EndInvoke(r);
+        }
+
+        public void Invoke(Action action, int seconds = 300) => Invoke(() => { action(); return true; }, seconds);
+
+        // A private field of the form by name, e.g. Get<RadioButton>("rbtnSalary"), Get<ComboBox>("cmbMonth").
+        public T Get<T>(string name) =>
+            (T)typeof(FinacleImport).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Form);
+
+        // Checks a radio button (rbtnInterestPayment, rdbtnOtherThanTermDeposit, rbtnInterestPaymentNonTDS, rdbF15G, rdbF15H, rbtnSalary, rbtnSalaryDetail).
+        public void Choose(string radio) => Invoke(() => Get<RadioButton>(radio).Checked = true);
+
+        // Sets the month/quarter combo (cmbMonth) or year combo (cmbFinYear) to an index.
+        public void Select(string combo, int index) => Invoke(() => Get<ComboBox>(combo).SelectedIndex = index);
+
+        // Puts a path into the file text box.
+        public void SetPath(string path) => Invoke(() => Get<TextBox>("txtPath").Text = path);
+
+        // Clicks Import Data, then waits until the worker is idle or a message box is open; returns that box or null.
+        public Box ClickImport(int seconds = 300)
+        {
+            Form.BeginInvoke(new Action(() => Get<Button>("btnLoad").PerformClick()));
+            return WaitIdle(seconds);
+        }
+
+        // Waits until the worker is idle or a message box is open; returns that box or null.
+        public Box WaitIdle(int seconds = 300)
+        {
+            var worker = Get<BackgroundWorker>("bgwImport");
+            var end = DateTime.UtcNow.AddSeconds(seconds);
+            while (true)
+            {
+                var box = FindBox();
+                if (box != null)
+                    return box;
+                if (Invoke(() => !worker.IsBusy, seconds))
+                    return FindBox();
+                if (DateTime.UtcNow > end)
+                    throw new TimeoutException("Worker still busy");
+                Thread.Sleep(100);
+            }
+        }
+
+        // Waits for a message box; null if none appeared within the time.
+        public Box WaitBox(int seconds = 10)
+        {
+            var end = DateTime.UtcNow.AddSeconds(seconds);
+            for (Box box; ; Thread.Sleep(100))
+                if ((box = FindBox()) != null || DateTime.UtcNow > end)
+                    return box;
+        }
+
+        // Waits for a message box, closes it with the button that gives the result (OK, Yes, No) and returns it.
+        public Box Answer(DialogResult button = DialogResult.OK, int seconds = 10)
+        {
+            var box = WaitBox(seconds) ?? throw new TimeoutException("No message box");
+            Close(box, button);
+            return box;
+        }
+
+        // Closes the box as its button giving the result (OK, Yes, No...) would, and waits until it is gone.
+        public void Close(Box box, DialogResult button = DialogResult.OK)
+        {
+            var buttons = BoxType.GetField("msgbox_buttons", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box.Form).ToString();
+            if (!buttons.Contains(button.ToString()))
+                throw new ArgumentException(box + " has no " + button + " button");
+            box.Form.Invoke(new Action(() => box.Form.DialogResult = button));
+            for (var end = DateTime.UtcNow.AddSeconds(10); OpenForms().Contains(box.Form); Thread.Sleep(50))
+                if (DateTime.UtcNow > end)
+                    throw new TimeoutException("Box not closed: " + box);
+        }
+
+        // The open message box, if any.
+        public static Box FindBox()
+        {
+            var form = OpenForms().FirstOrDefault(f => f.GetType() == BoxType && f.IsHandleCreated && f.Visible && !f.IsDisposed);
+            if (form == null)
+                return null;
+            var text = (string)BoxType.GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+            return new Box { Form = form, Text = text, Caption = (string)form.Invoke(new Func<string>(() => form.Text)) };
+        }
+
+        static Form[] OpenForms()
+        {
+            for (int i = 0; ; i++)
+                try
+                {
+                    lock (Application.OpenForms)
+                        return Application.OpenForms.Cast<Form>().ToArray();
+                }
+                catch (InvalidOperationException) when (i < 20) { Thread.Sleep(10); }
+        }
+
+        // Closes any open boxes and the form, and ends the UI thread.
+        public void Dispose()
+        {
+            for (Box box; (box = FindBox()) != null;)
+                box.Form.Invoke(new Action(box.Form.Close));
+            if (thread.IsAlive)
+                Form.BeginInvoke(new Action(Form.Close));
+            thread.Join(10000);
+        }
+    }
+}
