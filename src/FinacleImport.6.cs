@@ -619,7 +619,7 @@ namespace SampleForBulkImport
                         // here and the list is emptied, so the next block writes nothing more.
                         if (errorList.Count % 50 == 0 && errorList.Count > 0)
                         {
-                            Errmsg = "Invalid data found..";
+                            _errorMsg = "Invalid data found..";
                             _status = "Creating error list for " + errorList.Count().ToString() + " records..";
 
                             GenerateXMLFile(Application.StartupPath + @"\Finacle_Errors.xml", cpf.Code, errorList);
