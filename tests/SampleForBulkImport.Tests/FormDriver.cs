@@ -2,12 +2,14 @@ using System;
 using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
 
 namespace SampleForBulkImport.Tests
 {
-    // A message box seen on screen (Mono shows MessageBox as a Form of type MessageBox+MessageBoxForm).
+    // A message box seen on screen (Mono shows MessageBox as a Form of type MessageBox+MessageBoxForm),
+    // or the dialog of an exception unhandled on a UI thread (Text "Unhandled: " + the exception).
     public sealed class Box
     {
         internal Form Form;
@@ -56,7 +58,13 @@ namespace SampleForBulkImport.Tests
             var r = Form.BeginInvoke(func);
             if (!r.AsyncWaitHandle.WaitOne(seconds * 1000))
                 throw new TimeoutException("UI thread busy");
-            return (T)Form.EndInvoke(r);
+            return (T)End(r);
+        }
+
+        object End(IAsyncResult r)
+        {
+            try { return Form.EndInvoke(r); }
+            catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); throw; }
         }
 
         public void Invoke(Action action, int seconds = 300) => Invoke(() => { action(); return true; }, seconds);
@@ -75,10 +83,14 @@ namespace SampleForBulkImport.Tests
         public void SetPath(string path) => Invoke(() => Get<TextBox>("txtPath").Text = path);
 
         // Clicks Import Data, then waits until the worker is idle or a message box is open; returns that box or null.
+        // An exception thrown by the click handler is thrown here.
         public Box ClickImport(int seconds = 300)
         {
-            Form.BeginInvoke(new Action(() => Get<Button>("btnLoad").PerformClick()));
-            return WaitIdle(seconds);
+            var click = Form.BeginInvoke(new Action(() => Get<Button>("btnLoad").PerformClick()));
+            var box = WaitIdle(seconds);
+            if (click.IsCompleted)
+                End(click); // throws what the click handler threw
+            return box;
         }
 
         // Waits until the worker is idle or a message box is open; returns that box or null.
@@ -119,7 +131,8 @@ namespace SampleForBulkImport.Tests
         // Closes the box as its button giving the result (OK, Yes, No...) would, and waits until it is gone.
         public void Close(Box box, DialogResult button = DialogResult.OK)
         {
-            var buttons = BoxType.GetField("msgbox_buttons", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box.Form).ToString();
+            var buttons = box.Form is ThreadExceptionDialog ? "IgnoreAbort"
+                : BoxType.GetField("msgbox_buttons", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box.Form).ToString();
             if (!buttons.Contains(button.ToString()))
                 throw new ArgumentException(box + " has no " + button + " button");
             box.Form.Invoke(new Action(() => box.Form.DialogResult = button));
@@ -131,10 +144,11 @@ namespace SampleForBulkImport.Tests
         // The open message box, if any.
         public static Box FindBox()
         {
-            var form = OpenForms().FirstOrDefault(f => f.GetType() == BoxType && f.IsHandleCreated && f.Visible && !f.IsDisposed);
+            var form = OpenForms().FirstOrDefault(f => (f.GetType() == BoxType || f is ThreadExceptionDialog) && f.IsHandleCreated && f.Visible && !f.IsDisposed);
             if (form == null)
                 return null;
-            var text = (string)BoxType.GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+            var text = form is ThreadExceptionDialog ? "Unhandled: " + typeof(ThreadExceptionDialog).GetField("e", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form)
+                : (string)BoxType.GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
             return new Box { Form = form, Text = text, Caption = (string)form.Invoke(new Func<string>(() => form.Text)) };
         }
 
