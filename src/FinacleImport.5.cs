@@ -105,7 +105,7 @@ namespace SampleForBulkImport
                                                    // an existing reference is kept, and a new one is
                                                    // generated only when the deductee has none. A real
                                                    // PAN always gets an empty reference.
-                                                   dis.DeducteeID,
+                                                   all.DeducteeID,
                                                    dis.BranchID,
                                                    dis.DeducteeName,
                                                    dis.PAN,

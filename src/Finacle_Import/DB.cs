@@ -752,6 +752,7 @@ namespace Finacle_Import
                         SectionId = Common.ConvertToInt(dr["SECTIONID"]),
                         TaxName = Common.ConvertToString(dr["TAXNAME"]),
                         FormType = (FormType)Common.ConvertToInt(dr["FORMID"]),
+                        FlatValue = Common.ConvertToString(dr["FLATVALUE"]),
                         SectionName = Common.ConvertToString(dr["SECTIONNAME"])
                     });
                 }
