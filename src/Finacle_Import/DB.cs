@@ -1547,19 +1547,19 @@ namespace Finacle_Import
                         // destination table must already be limited to the intended branch.
                         if (Convert.ToInt32(r2["DEDUCTEEID"]) == Convert.ToInt32(r1["DEDUCTEEID"]))
                         {
-                            // The source columns are EMPFROM and EMPTO, which differ from the
+                            // The source columns are EMPLOYMENTFROM and EMPLOYMENTTO, the same as the
                             // destination names. Both must be valid dates or the whole save rolls
                             // back.
-                            r2["EMPLOYMENTFROM"] = Convert.ToDateTime(r1["EMPFROM"]);
-                            r2["EMPLOYMENTTO"] = Convert.ToDateTime(r1["EMPTO"]);
-                            r2["ISSENIORCITIZEN"] = Convert.ToInt32(r1["ISSENIORCITIZEN"]);
+                            r2["EMPLOYMENTFROM"] = Convert.ToDateTime(r1["EMPLOYMENTFROM"]);
+                            r2["EMPLOYMENTTO"] = Convert.ToDateTime(r1["EMPLOYMENTTO"]);
+                            r2["ISSENIORCITIZEN"] = Convert.ToInt32(r1["SENIORCITIZEN"]);
                             // Gender is assigned as text, and the column's type decides the
                             // conversion.
                             r2["GENDER"] = Convert.ToString(r1["GENDER"]);
 
-                            r2["NAME"] = r1["Name"].ToString();
+                            r2["NAME"] = r1["DEDUCTEENAME"].ToString();
                             r2["PAN"] = r1["PAN"].ToString();
-                            r2["PANREFERENCE"] = r1["PanRef"].ToString();
+                            r2["PANREFERENCE"] = r1["PANREFERENCE"].ToString();
                             r2["ADDRESS1"] = Convert.ToString(r1["ADDRESS1"]);
                             r2["ADDRESS2"] = Convert.ToString(r1["ADDRESS2"]);
                             r2["ADDRESS3"] = Convert.ToString(r1["ADDRESS3"]);
@@ -1567,9 +1567,9 @@ namespace Finacle_Import
                             r2["ADDRESS5"] = Convert.ToString(r1["ADDRESS5"]);
                             r2["STATEID"] = Convert.ToInt32(r1["STATEID"]);
                             r2["PINCODE"] = Convert.ToString(r1["PINCODE"]);
-                            // The source columns PHONE and EMAIL feed PHONENO and EMAILADDRESS.
-                            r2["PHONENO"] = Convert.ToString(r1["PHONE"]);
-                            r2["EMAILADDRESS"] = Convert.ToString(r1["EMAIL"]);
+                            // The source columns PHONENUMBER and EMAILADDRESS feed PHONENO and EMAILADDRESS.
+                            r2["PHONENO"] = Convert.ToString(r1["PHONENUMBER"]);
+                            r2["EMAILADDRESS"] = Convert.ToString(r1["EMAILADDRESS"]);
                             break;
                         }
                     }
