@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
@@ -18,38 +19,51 @@ namespace SampleForBulkImport.Tests
         public override string ToString() => Caption + ": " + Text;
     }
 
-    // The form created as Program.Main does, running on its own UI thread; all waits throw TimeoutException.
+    // The form created as Program.Main does, run by Application.Run on the UI thread; all waits throw TimeoutException.
     public sealed class FormDriver : IDisposable
     {
         static readonly Type BoxType = typeof(MessageBox).GetNestedType("MessageBoxForm", BindingFlags.NonPublic);
-        static readonly object Once = new object();
-        static bool styled;
-        readonly Thread thread;
-        readonly ManualResetEventSlim shown = new ManualResetEventSlim();
+        // One UI thread for the whole run: Mono posts every BackgroundWorker completion to the thread
+        // that first made a WindowsFormsSynchronizationContext, so that thread must outlive each form.
+        static readonly BlockingCollection<Action> Runs = new BlockingCollection<Action>();
+        readonly ManualResetEventSlim shown = new ManualResetEventSlim(), ended = new ManualResetEventSlim();
+        Exception error;
+
+        static FormDriver()
+        {
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+            var thread = new Thread(() =>
+            {
+                new WindowsFormsSynchronizationContext().Dispose();
+                foreach (var run in Runs.GetConsumingEnumerable())
+                    run();
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.IsBackground = true;
+            thread.Start();
+        }
 
         public FinacleImport Form { get; private set; }
 
         // Starts the form and waits until it is shown (its Load has set the title).
         public FormDriver(int seconds = 60)
         {
-            lock (Once)
-                if (!styled)
-                {
-                    Application.EnableVisualStyles();
-                    Application.SetCompatibleTextRenderingDefault(false);
-                    styled = true;
-                }
-            thread = new Thread(() =>
+            Runs.Add(() =>
             {
-                Form = new FinacleImport();
-                Form.Shown += (s, e) => shown.Set();
-                Application.Run(Form);
+                try
+                {
+                    Form = new FinacleImport();
+                    Form.Shown += (s, e) => shown.Set();
+                    Application.Run(Form);
+                }
+                catch (Exception e) { error = e; }
+                ended.Set();
             });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.IsBackground = true;
-            thread.Start();
-            if (!shown.Wait(seconds * 1000))
+            if (WaitHandle.WaitAny(new[] { shown.WaitHandle, ended.WaitHandle }, seconds * 1000) == WaitHandle.WaitTimeout)
                 throw new TimeoutException("Form not shown; open box: " + FindBox());
+            if (error != null)
+                ExceptionDispatchInfo.Capture(error).Throw();
         }
 
         // Runs code on the UI thread (a modal box open there still lets it run).
@@ -163,14 +177,13 @@ namespace SampleForBulkImport.Tests
                 catch (InvalidOperationException) when (i < 20) { Thread.Sleep(10); }
         }
 
-        // Closes any open boxes and the form, and ends the UI thread.
+        // Closes any open boxes and the form, and waits until its Application.Run has returned.
         public void Dispose()
         {
             for (Box box; (box = FindBox()) != null;)
                 box.Form.Invoke(new Action(box.Form.Close));
-            if (thread.IsAlive)
-                Form.BeginInvoke(new Action(Form.Close));
-            thread.Join(10000);
+            Form.BeginInvoke(new Action(Form.Close));
+            ended.Wait(10000);
         }
     }
 }
