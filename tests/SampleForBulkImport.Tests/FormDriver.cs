@@ -35,7 +35,6 @@ namespace SampleForBulkImport.Tests
             Application.SetCompatibleTextRenderingDefault(false);
             var thread = new Thread(() =>
             {
-                new WindowsFormsSynchronizationContext().Dispose();
                 foreach (var run in Runs.GetConsumingEnumerable())
                     run();
             });
