@@ -95,19 +95,31 @@ namespace SampleForBulkImport.Tests
         }
 
         [Fact]
-        public void ReimportWithChangedPanImportsNothingUnlessAnsweredYes()
+        public void ReimportWithChangedPanImportsNothingOnNoAndUpdatesTheEmployeeOnYes()
         {
             Imported(Line("000101", "92B", "SAL005", "RAJ MENON", "SALPM3333C", "M", "N", "01/04/2019", "3 FORT ROAD", "KOCHI", "32", "682001", "30000", "30/04/2019"));
-            var deductions = Rows("DEDUCTIONDETAIL").Count;
+            var raj = Employee("000101", "SAL005")["DEDUCTEEID"];
+            int deductees = Rows("DEDUCTEE").Count, deductions = Rows("DEDUCTIONDETAIL").Count;
+            // Mono 6.8 cannot shell-open a document but starts an executable file: the PAN warning opens EmployeeErrorList.html.
+            var html = Path.Combine(site.ExeFolder, "EmployeeErrorList.html");
+            File.WriteAllText(html, "");
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("chmod", "755 \"" + html + "\"") { UseShellExecute = false }).WaitForExit();
+            var changed = Line("000101", "92B", "SAL005", "RAJ MENON", "SALPM4444D", "M", "N", "01/04/2019", "9 BEACH ROAD", "KOCHI", "32", "682001", "30000", "31/05/2019");
+            const string warning = "Following Employee's have PAN difference";
 
-            // The PAN warning opens EmployeeErrorList.html first; where that cannot be opened (Mono here) the run stops as on No.
-            var run = Import(box => box.Text.StartsWith("Following Employee's have PAN difference") ? DialogResult.No : DialogResult.OK,
-                Line("000101", "92B", "SAL005", "RAJ MENON", "SALPM4444D", "M", "N", "01/04/2019", "9 BEACH ROAD", "KOCHI", "32", "682001", "30000", "31/05/2019"));
-
+            var run = Import(box => box.Text.StartsWith(warning) ? DialogResult.No : DialogResult.OK, changed);
             Assert.Equal("Review the data and provide proper PAN.\nAfter review, import again.", run.boxes.Last());
             Assert.Equal("Review the data and provide proper PAN.", run.status);
             Assert.Equal(new object[] { "SALPM3333C", "3 FORT ROAD" }, new[] { "PAN", "ADDRESS1" }.Select(c => Employee("000101", "SAL005")[c]));
             Assert.Equal(deductions, Rows("DEDUCTIONDETAIL").Count);
+
+            run = Import(box => DialogResult.Yes, changed);
+            Assert.StartsWith(warning, Assert.Single(run.boxes));
+            Assert.Equal("Data imported successfully", run.status);
+            Assert.Equal(new object[] { raj, "SALPM4444D", "9 BEACH ROAD" }, new[] { "DEDUCTEEID", "PAN", "ADDRESS1" }.Select(c => Employee("000101", "SAL005")[c]));
+            Assert.Equal(deductees, Rows("DEDUCTEE").Count);
+            Assert.Equal(new object[] { new DateTime(2019, 4, 30), new DateTime(2019, 5, 31) },
+                Rows("DEDUCTIONDETAIL").Where(r => Equals(r["EMPLOYEESNO"], raj)).Select(r => r["PAYMENTDATE"]).OrderBy(d => (DateTime)d));
         }
 
         [Fact]
