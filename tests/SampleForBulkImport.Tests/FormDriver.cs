@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Concurrent;
 using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
@@ -19,64 +18,61 @@ namespace SampleForBulkImport.Tests
         public override string ToString() => Caption + ": " + Text;
     }
 
-    // The form created as Program.Main does, run by Application.Run on the UI thread; all waits throw TimeoutException.
+    // The form created as Program.Main does (new FinacleImport()) and shown on the UI thread; all waits throw TimeoutException.
     public sealed class FormDriver : IDisposable
     {
         static readonly Type BoxType = typeof(MessageBox).GetNestedType("MessageBoxForm", BindingFlags.NonPublic);
-        // One UI thread for the whole run: Mono posts every BackgroundWorker completion to the thread
-        // that first made a WindowsFormsSynchronizationContext, so that thread must outlive each form.
-        static readonly BlockingCollection<Action> Runs = new BlockingCollection<Action>();
-        readonly ManualResetEventSlim shown = new ManualResetEventSlim(), ended = new ManualResetEventSlim();
-        Exception error;
+        // One UI thread with one message loop for the whole run: Mono posts every BackgroundWorker
+        // completion to the thread that first made a WindowsFormsSynchronizationContext.
+        static Control ui; // marshals calls onto that thread
 
         static FormDriver()
         {
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
+            var ready = new ManualResetEventSlim();
+            Control control = null;
             var thread = new Thread(() =>
             {
-                foreach (var run in Runs.GetConsumingEnumerable())
-                    run();
+                control = new Control();
+                control.CreateControl();
+                ready.Set();
+                Application.Run();
             });
             thread.SetApartmentState(ApartmentState.STA);
             thread.IsBackground = true;
             thread.Start();
+            ready.Wait();
+            ui = control;
         }
 
         public FinacleImport Form { get; private set; }
 
-        // Starts the form and waits until it is shown (its Load has set the title).
+        // Creates the form and shows it (its Load sets the title).
         public FormDriver(int seconds = 60)
         {
-            Runs.Add(() =>
+            var start = ui.BeginInvoke(new Action(() =>
             {
-                try
-                {
-                    Form = new FinacleImport();
-                    Form.Shown += (s, e) => shown.Set();
-                    Application.Run(Form);
-                }
-                catch (Exception e) { error = e; }
-                ended.Set();
-            });
-            if (WaitHandle.WaitAny(new[] { shown.WaitHandle, ended.WaitHandle }, seconds * 1000) == WaitHandle.WaitTimeout)
+                Form = new FinacleImport();
+                Form.Show();
+            }));
+            if (!start.AsyncWaitHandle.WaitOne(seconds * 1000))
                 throw new TimeoutException("Form not shown; open box: " + FindBox());
-            if (error != null)
-                ExceptionDispatchInfo.Capture(error).Throw();
+            End(start);
         }
 
         // Runs code on the UI thread (a modal box open there still lets it run).
         public T Invoke<T>(Func<T> func, int seconds = 300)
         {
-            var r = Form.BeginInvoke(func);
+            var r = ui.BeginInvoke(func);
             if (!r.AsyncWaitHandle.WaitOne(seconds * 1000))
                 throw new TimeoutException("UI thread busy");
             return (T)End(r);
         }
 
-        object End(IAsyncResult r)
+        static object End(IAsyncResult r)
         {
-            try { return Form.EndInvoke(r); }
+            try { return ui.EndInvoke(r); }
             catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); throw; }
         }
 
@@ -99,7 +95,7 @@ namespace SampleForBulkImport.Tests
         // An exception thrown by the click handler is thrown here.
         public Box ClickImport(int seconds = 300)
         {
-            var click = Form.BeginInvoke(new Action(() => Get<Button>("btnLoad").PerformClick()));
+            var click = ui.BeginInvoke(new Action(() => Get<Button>("btnLoad").PerformClick()));
             var box = WaitIdle(seconds);
             if (click.IsCompleted)
                 End(click); // throws what the click handler threw
@@ -149,7 +145,8 @@ namespace SampleForBulkImport.Tests
             if (!buttons.Contains(button.ToString()))
                 throw new ArgumentException(box + " has no " + button + " button");
             box.Form.Invoke(new Action(() => box.Form.DialogResult = button));
-            for (var end = DateTime.UtcNow.AddSeconds(10); OpenForms().Contains(box.Form); Thread.Sleep(50))
+            // Mono disables the other forms while a box is up and enables them again once it has ended.
+            for (var end = DateTime.UtcNow.AddSeconds(10); OpenForms().Contains(box.Form) || !Form.Enabled && FindBox() == null; Thread.Sleep(50))
                 if (DateTime.UtcNow > end)
                     throw new TimeoutException("Box not closed: " + box);
         }
@@ -176,13 +173,12 @@ namespace SampleForBulkImport.Tests
                 catch (InvalidOperationException) when (i < 20) { Thread.Sleep(10); }
         }
 
-        // Closes any open boxes and the form, and waits until its Application.Run has returned.
+        // Closes any open boxes and the form.
         public void Dispose()
         {
             for (Box box; (box = FindBox()) != null;)
                 box.Form.Invoke(new Action(box.Form.Close));
-            Form.BeginInvoke(new Action(Form.Close));
-            ended.Wait(10000);
+            Invoke(() => { Form.Close(); Form.Dispose(); }, 30);
         }
     }
 }
