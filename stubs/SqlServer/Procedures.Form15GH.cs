@@ -115,14 +115,9 @@ namespace SqlServerStub
                     .Select(g => new object[] { g.Key, (form == 2 ? "H" : "G") + g.Max(r => r.I("UIN").Value).ToString("D9") }));
             });
 
-            // PANs of the customers who gave a 15G/15H declaration; the BRANCHID column is the
-            // dictionary key, so it carries "<BRANCHID>-<DEDUCTEEID>" to stay unique.
+            // One row per branch: the branch's own PAN as deductor; branches without a PAN are left out.
             Register("USP_F15GH_GETALLPAN", (s, a) =>
-            {
-                var declared = new HashSet<int>(s.All("FORM15GBASIC").Concat(s.All("FORM15HBASIC")).Where(r => r["DEDUCTEEID"] != null).Select(r => r.I("DEDUCTEEID").Value));
-                return Read("BRANCHID:s, PAN:s", s.All("DEDUCTEE").Where(d => declared.Contains(d.I("DEDUCTEEID").Value) && Key(d.S("PAN")) != "")
-                    .Select(d => new object[] { d.S("BRANCHID") + "-" + d.S("DEDUCTEEID"), d["PAN"] }));
-            });
+                Read("BRANCHID:i, PAN:s", s.All("COMPANYBRANCH").Where(b => Key(b.S("PAN")) != "").Select(b => new[] { b["BRANCHID"], b["PAN"] })));
         }
 
         static string BasicTable(int? formType) { return formType == 2 ? "FORM15HBASIC" : "FORM15GBASIC"; }

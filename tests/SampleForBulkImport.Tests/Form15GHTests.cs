@@ -17,8 +17,8 @@ namespace SampleForBulkImport.Tests
         public Form15GHTests(TestSite site) { this.site = site; }
 
         // A 15G basic line (28 fields) and its income line for customer CUST<n>, UIN GT5G0000<n>, PAN AFGPL<n><n>K.
-        static string G(string branch, string n, string flat, string pan = null) =>
-            $"{branch}^GT5G0000{n}^CUST{n}^MOHAN LAL^{pan ?? "AFGPL" + n + n + "K"}^INDIVIDUAL^2019-2020^RES^{flat}^SUNRISE APARTMENTS^MG ROAD^INDIRANAGAR^BENGALURU^15^560038^" +
+        static string G(string branch, string n, string flat) =>
+            $"{branch}^GT5G0000{n}^CUST{n}^MOHAN LAL^AFGPL{n}{n}K^INDIVIDUAL^2019-2020^RES^{flat}^SUNRISE APARTMENTS^MG ROAD^INDIRANAGAR^BENGALURU^15^560038^" +
             $"mohan@example.com^80^25251234^98765432{n}^N^^150000^140000^0^0^10/04/2019^25000^30/06/2019";
         static string Income(string branch, string n, string uin) => $"{branch}^CUST{n}^{uin}^FD00012345{n}^INTEREST ON FIXED DEPOSIT^194A^25000";
 
@@ -115,13 +115,13 @@ namespace SampleForBulkImport.Tests
             {
                 Imported(ui, "rdbF15G", Zip15G("f15g-first.zip", G("000101", "31", "12"), G("000102", "32", "45"),
                     Income("000101", "31", "GT5G000031"), Income("000102", "32", "GT5G000032")));
-                // CUST31 again with a new flat number (and, as stored PANs are refused, a new PAN); CUST33 is new.
-                Imported(ui, "rdbF15G", Zip15G("f15g-again.zip", G("000101", "31", "77", "AFGPL3939K").Replace("GT5G000031", "GT5G000039"), G("000102", "33", "45"),
+                // CUST31 again, same PAN, a new flat number and a new declaration; CUST33 is new.
+                Imported(ui, "rdbF15G", Zip15G("f15g-again.zip", G("000101", "31", "77").Replace("GT5G000031", "GT5G000039"), G("000102", "33", "45"),
                     Income("000101", "31", "GT5G000039"), Income("000102", "33", "GT5G000033")));
             }
 
             var again = Assert.Single(Rows("DEDUCTEE"), r => Equals(r["REFERENCENO"], "CUST31"));
-            Assert.Equal(new object[] { "77", "AFGPL3939K" }, new[] { again["ADDRESS1"], again["PAN"] });
+            Assert.Equal(new object[] { "77", "AFGPL3131K" }, new[] { again["ADDRESS1"], again["PAN"] });
             var found = new DB().GetExistingDeductees("000101,000102", "CUST31,CUST33").Rows.Cast<System.Data.DataRow>()
                 .ToDictionary(r => r["REFERENCENO"].ToString(), r => r["DEDUCTEEID"]);
             Assert.Equal(again["DEDUCTEEID"], found["CUST31"]);
