@@ -78,8 +78,7 @@ namespace SampleForBulkImport
             fs.Dispose();
             File.Copy(filePath, Exedir + @"\Salary_Q" + quarter + ".txt", true);
             StreamReader SR;
-            // Reads the copy, not the user's file. This reader is disposed in finally only on the
-            // no-warning, no-column-error path.
+            // Reads the copy, not the user's file. This reader is disposed in finally on every path.
             SR = new StreamReader(Exedir + @"\Salary_Q" + quarter + ".txt");
 
             // Removes error outputs from the previous run so old results are never shown for this
@@ -1023,14 +1022,14 @@ namespace SampleForBulkImport
                 }
                 finally
                 {
+                    if (SR != null)
+                        SR.Dispose();
                     // Final status codes: 4 means finished (with or without errors), 5 means a
                     // column or character failure, and 1 means the user declined the PAN warnings.
                     if (!HasWarningError)
                     {
                         if (!HasForm16Error)
                         {
-                            if (SR != null)
-                                SR.Dispose();
                             if (!HasError)
                             {
                                 _errorMsg = string.Empty;

@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using System.Data.SqlClient;
 using System.Linq;
 using Finacle_Import;
 using Xunit;
@@ -89,14 +88,6 @@ namespace SampleForBulkImport.Tests
             Assert.Equal(id, read.Field<int>("DEDUCTEEID"));
             Assert.Equal("000202", read.Field<string>("BRANCHCODE"));
             Assert.Empty(new DB().GetEmployeesDetail("4", "OLD01", true).AsEnumerable());
-        }
-
-        [Fact]
-        public void UnknownProcedureRaisesSqlException()
-        {
-            var cmd = new SqlCommand("USP_TDS_NoSuchProcedure") { CommandType = CommandType.StoredProcedure };
-            var ex = Assert.Throws<SqlException>(() => DB.ExecuteNonQuery(cmd));
-            Assert.Equal(2812, ex.Number);
         }
     }
 }

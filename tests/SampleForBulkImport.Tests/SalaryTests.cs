@@ -24,9 +24,6 @@ namespace SampleForBulkImport.Tests
         // Imports the lines with rbtnSalary for Quarter1 of 2019-20; the boxes shown are answered by the given function.
         static (string status, bool link, List<string> boxes) Import(Func<Box, DialogResult> answer, params string[] lines)
         {
-            // A run stopped at the PAN warning leaves its reader on the copy Salary_Q1.txt open (jobs.md 6.5).
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
             var path = Path.Combine(Path.GetTempPath(), "salary.txt");
             File.WriteAllText(path, string.Join("\r\n", lines));
             var boxes = new List<string>();
