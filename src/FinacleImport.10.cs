@@ -33,7 +33,7 @@ namespace SampleForBulkImport
 
             Dictionary<string, int> TorreliaUinDbl = new Dictionary<string, int>();
             Dictionary<string, int> CustomerIdDbl = new Dictionary<string, int>();
-            Dictionary<string, int> PanDbl = new Dictionary<string, int>();
+            Dictionary<string, int> PanDbl = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
 
             // All stored PANs are loaded once here and compared by value for every line.
             Dictionary<string, string> CaliberPAN = new DB().GetAllPan();
@@ -306,17 +306,13 @@ namespace SampleForBulkImport
                                     {
                                         if (rdbF15G.Checked)
                                         {
-                                            // This first match ignores case, but panList keeps the
-                                            // stored spellings, and the error is added only when
-                                            // the file's PAN equals one of them exactly. If the
-                                            // PAN matches a stored one only when case is ignored,
-                                            // this adds no error and does not set AssesseePAN
-                                            // either.
+                                            // The match ignores case; panList keeps the stored
+                                            // spellings.
                                             string[] panList = CaliberPAN.Where(q => q.Value.ToUpper() == TORRELIA_Pan.ToUpper()).Select(q => q.Value).ToArray();
 
                                             if (panList.Count() != 0)
                                             {
-                                                if (panList.Contains(TORRELIA_Pan))
+                                                if (panList.Contains(TORRELIA_Pan, StringComparer.OrdinalIgnoreCase))
                                                 {
                                                     HasError = true;
                                                     errorList.Add(CreateErrorF15GH(i + 1, "Basic", (j + 1).ToString(), "Specified customer detail is already present"));
@@ -325,8 +321,7 @@ namespace SampleForBulkImport
                                             else
                                             {
                                                 // PanDbl catches the same PAN on two lines of the
-                                                // import, keyed by the exact trimmed text. The
-                                                // stored PAN is uppercased, but this key is not.
+                                                // import, in any case.
                                                 if (!PanDbl.ContainsKey(TORRELIA_Pan))
                                                 {
                                                     PanDbl.Add(TORRELIA_Pan, i + 1);
@@ -353,7 +348,7 @@ namespace SampleForBulkImport
 
                                                 if (panList.Count() != 0)
                                                 {
-                                                    if (panList.Contains(TORRELIA_Pan))
+                                                    if (panList.Contains(TORRELIA_Pan, StringComparer.OrdinalIgnoreCase))
                                                     {
                                                         HasError = true;
                                                         errorList.Add(CreateErrorF15GH(i + 1, "Basic", (j + 1).ToString(), "Specified customer detail is already present"));
@@ -831,9 +826,8 @@ namespace SampleForBulkImport
                                 string TORRELIA_PhoneNo = values[j].Trim();
                                 // The phone number is kept only when the STD code and the phone
                                 // number together are 10 characters. For example, "22" plus
-                                // "12345678" gives 10. The raw STD text is used here, so an STD
-                                // code that was blanked above still counts toward the total.
-                                int TelephoneLength = TORRELIA_STDCode.Trim().Length + TORRELIA_PhoneNo.Trim().Length;
+                                // "12345678" gives 10. An STD code blanked above counts as empty.
+                                int TelephoneLength = objForm15HBasic.STDCode.Length + TORRELIA_PhoneNo.Trim().Length;
 
                                 if (TORRELIA_PhoneNo.Trim().Length > 0)
                                 {
@@ -873,11 +867,9 @@ namespace SampleForBulkImport
                                         long MobileNo;
                                         if (long.TryParse(TORRELIA_Mobile_No, out MobileNo))
                                         {
-                                            // This entry does not set HasError. On its own it does
-                                            // not stop the import, and it reaches the report only
-                                            // if another error sets the flag.
                                             if (TORRELIA_Mobile_No.Trim().Length < 10)
                                             {
+                                                HasError = true;
                                                 errorList.Add(CreateErrorF15GH(i + 1, "Basic", (j + 1).ToString(),
                                                     "Specify Mobile No. should be at least 10 Digits"));
                                             }
@@ -972,7 +964,7 @@ namespace SampleForBulkImport
                                     else
                                     {
                                         HasError = true;
-                                        errorList.Add(CreateErrorF15GH(i + 1, "Basic", j.ToString(), 
+                                        errorList.Add(CreateErrorF15GH(i + 1, "Basic", (j + 1).ToString(), 
                                             "Specify TAX Assessed Flag."));
                                     }
                                 }
@@ -1609,11 +1601,10 @@ namespace SampleForBulkImport
                             worker.ReportProgress(1);
                             // Income batches are keyed by the customer IDs of the basic records,
                             // not by the income rows. Each slice of customer IDs pulls every
-                            // income row for those customers. If a customer ID appears on several
-                            // basic lines, that customer's income rows are joined once for each of
-                            // those lines.
+                            // income row for those customers; a customer ID on several basic
+                            // lines is taken once.
                             List<string> A_Cust_No = (from all in Form15HBasicList
-                                                  select all.CustomerID).ToList();
+                                                  select all.CustomerID).Distinct().ToList();
 
                             int start = 0;
                             int count = batchCount15GH;

@@ -37,13 +37,11 @@ namespace SampleForBulkImport
 
             DataTable dtDeducteeID = new DB().GetDeducteeIDBasedonReferenceAndBranch(BranchCodes.EndsWith(",") ? BranchCodes.Remove(BranchCodes.Length - 1) : BranchCodes, ReferenceNos.EndsWith(",") ? ReferenceNos.Remove(ReferenceNos.Length - 1) : ReferenceNos, true);
 
-            // Database values are trimmed and upper-cased, but the file values are compared as
-            // they stand, so a file row matches only if its ID is already upper case and its
-            // branch code already upper case with no padding.
+            // Database values and file IDs are both upper-cased, as the basic import stores them.
             var branchList = (from db in dtDeducteeID.AsEnumerable()
                               join add in IncomeDetailList
                               on new { ReferenceNo = db.Field<string>("REFERENCENO").Trim().ToUpper(), BranchCode = db.Field<string>("BRANCHCODE").Trim().ToUpper() } equals
-                              new { ReferenceNo = add.CustomerID.ToString(), BranchCode = add.BranchCode }
+                              new { ReferenceNo = add.CustomerID.ToUpper(), BranchCode = add.BranchCode }
                               select new Branch
                               {
                                   BranchCode = db.Field<string>("BRANCHCODE").Trim().ToUpper(),
@@ -466,14 +464,13 @@ namespace SampleForBulkImport
 
                 for (int index = 0; index < numArray1.Length; ++index)
                 {
-                    if (numArray1[index].Trim() == "")
+                    // dtTmp2 has exactly three slots, so a fourth part, like a non-numeric one, is
+                    // reported here.
+                    if (numArray1[index].Trim() == "" || integer1 == dtTmp2.Length || !int.TryParse(numArray1[index].Trim(), out _))
                     {
                         hasDOBValue = "Date should be in dd-MM-yyyy";
                         return hasDOBValue;
                     }
-                    // dtTmp2 has exactly three slots, so a date with more than three separated
-                    // parts throws an index exception here instead of returning a message; a
-                    // non-numeric part throws a format exception from Convert.ToInt32.
                     dtTmp2[integer1++] = Convert.ToInt32(numArray1[index].Trim());
                 }
                 // dtTmp2 is allocated with length 3, so this check never fires; a date with only
@@ -582,9 +579,8 @@ namespace SampleForBulkImport
             }
             else
             {
-                // The pattern allows only lower-case letters, so an address containing capitals
-                // fails. \A and \Z anchor the whole string.
-                Regex regex = new Regex(@"\A(?:[a-z0-9!#$%&'*+/=?^_`{|}~-]+(?:\.[a-z0-9!#$%&'*+/=?^_`{|}~-]+)*@(?:[a-z0-9](?:[a-z0-9-]*[a-z0-9])?\.)+[a-z0-9](?:[a-z0-9-]*[a-z0-9])?)\Z");
+                // Letters match in either case. \A and \Z anchor the whole string.
+                Regex regex = new Regex(@"\A(?:[a-z0-9!#$%&'*+/=?^_`{|}~-]+(?:\.[a-z0-9!#$%&'*+/=?^_`{|}~-]+)*@(?:[a-z0-9](?:[a-z0-9-]*[a-z0-9])?\.)+[a-z0-9](?:[a-z0-9-]*[a-z0-9])?)\Z", RegexOptions.IgnoreCase);
 
                 if (!(regex.IsMatch(EmailID)))
                 {
@@ -630,13 +626,12 @@ namespace SampleForBulkImport
 
                 for (int index = 0; index < numArray.Length; ++index)
                 {
-                    if (numArray[index].Trim() == "")
+                    // finYear has two slots, so a third part, like a non-numeric one, is reported.
+                    if (numArray[index].Trim() == "" || integer == finYear.Length || !int.TryParse(numArray[index].Trim(), out _))
                     {
                         hasFinYear = "Date should be in yyyy-yy";
                         return hasFinYear;
                     }
-                    // finYear has two slots, so input with three or more parts throws here, and
-                    // non-numeric parts throw from Convert.ToInt32.
                     finYear[integer++] = Convert.ToInt32(numArray[index].Trim());
                 }
                 if (finYear.Length != 2)
@@ -729,7 +724,7 @@ namespace SampleForBulkImport
 
                 for (int index = 0; index < numArray1.Length; ++index)
                 {
-                    if (numArray1[index].Trim() == "")
+                    if (numArray1[index].Trim() == "" || integer1 == dtFormat.Length || !int.TryParse(numArray1[index].Trim(), out _))
                     {
                         DateFormat = "Date should be in dd-MM-yyyy";
                         return DateFormat;
@@ -768,7 +763,7 @@ namespace SampleForBulkImport
                         }
                         else if (dtFormat[Count1].ToString().Length == 2)
                         {
-                            dtFormat[Count1] = 20 + dtFormat[Count1];
+                            dtFormat[Count1] = 2000 + dtFormat[Count1];
                         }
                         else if (dtFormat[Count1].ToString().Length == 3)
                         {

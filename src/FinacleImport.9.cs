@@ -757,8 +757,8 @@ namespace SampleForBulkImport
         /// <summary>
         /// Returns "sucess" after extraction. It returns an empty string when the extension check
         /// fails, when any entry would land outside outputFolder, or when the archive holds other
-        /// than one or two entries. It returns the exception text if reading fails. Callers test
-        /// only for empty.
+        /// than one or two entries. It returns the exception text if reading fails. Callers treat
+        /// anything but "sucess" as failure.
         /// </summary>
         public static string UnZipFiles(string zipPathAndFile, string outputFolder, string password, bool deleteZipFile, out string fileName)
         {
@@ -1021,7 +1021,7 @@ namespace SampleForBulkImport
                     string fileRes;
 
                     string result = FinacleImport.UnZipFiles(branchFolder + "\\" + fileName, branchFolder + "\\", "", false, out fileRes);
-                    if (result == String.Empty)
+                    if (result != "sucess")
                     {
                         MessageBox.Show("Invalid Zip File", "Bulk Import", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                         return;

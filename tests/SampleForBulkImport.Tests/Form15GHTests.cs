@@ -129,6 +129,60 @@ namespace SampleForBulkImport.Tests
             Assert.Single(Rows("FORM15GBASIC"), r => Equals(r["DEDUCTEEID"], found["CUST33"]));
         }
 
+        // The rows of the job's Error.txt, each "line | detail | column | description" with the padding trimmed.
+        static string[] ErrorRows(FormDriver ui) =>
+            File.ReadAllLines(ui.Get<string>("errorPath") + "\\Error.txt").Skip(2).Where(l => !l.StartsWith("|-"))
+                .Select(l => string.Join(" | ", l.Split('|').Skip(1).Take(4).Select(f => f.Trim()))).ToArray();
+
+        [Fact]
+        public void IncomeOfLowerCaseOrRepeatedCustomerIsStoredOncePerDeclaration()
+        {
+            // cust71 in lower case in both files; CUST72 declares twice (two basic lines) and has one income line.
+            using (var ui = new FormDriver())
+                Imported(ui, "rdbF15G", Zip15G("f15g-join.zip",
+                    G("000101", "71", "12").Replace("CUST71", "cust71"), G("000101", "72", "12"), G("000101", "73", "12").Replace("CUST73", "CUST72"),
+                    Income("000101", "71", "GT5G000071").Replace("CUST71", "cust71"), Income("000101", "72", "GT5G000072")));
+
+            var found = new DB().GetExistingDeductees("000101", "CUST71,CUST72").Rows.Cast<System.Data.DataRow>()
+                .ToDictionary(r => r["REFERENCENO"].ToString(), r => r["DEDUCTEEID"]);
+            int Incomes(string customer) => Rows("FORM15GBASIC").Where(b => Equals(b["DEDUCTEEID"], found[customer]))
+                .Sum(b => Rows("FORM15GINCOME").Count(r => Equals(r["DETAILID"], b["DETAILID"])));
+            Assert.Equal(1, Incomes("CUST71"));
+            Assert.Equal(2, Rows("FORM15GBASIC").Count(b => Equals(b["DEDUCTEEID"], found["CUST72"])));
+            Assert.Equal(2, Incomes("CUST72"));
+        }
+
+        [Fact]
+        public void MalformedFieldsAreListedNotThrown()
+        {
+            using (var ui = new FormDriver())
+            {
+                // The deductor's PAN in lower case, a date of four parts, an assessed year of three parts.
+                var box = Import(ui, "rdbF15G", Zip15G("f15g-malformed.zip",
+                    G("000101", "81", "12").Replace("AFGPL8181K", "aaacb1234c"),
+                    G("000101", "82", "12").Replace("^10/04/2019^", "^10/04/2019/1^"),
+                    G("000101", "83", "12").Replace("^N^^150000", "^Y^2018-19-20^150000"),
+                    Income("000101", "81", "GT5G000081"), Income("000101", "82", "GT5G000082"), Income("000101", "83", "GT5G000083")));
+                Assert.Equal("Failed During Importing", box?.Text);
+                ui.Close(box);
+                Assert.Equal(new[]
+                {
+                    "1 | Basic | 5 | Specified customer detail is already present",
+                    "2 | Basic | 26 | Date should be in dd-MM-yyyy",
+                    "3 | Basic | 21 | Date should be in yyyy-yy",
+                }, ErrorRows(ui));
+
+                // A 15H date of birth of four parts.
+                box = Import(ui, "rdbF15H", Zip("f15h-malformed.zip",
+                    "form15H.txt", "000101^HT5H000084^CUST84^GOPAL RAO^CDEPR8484N^15/01/19/55^2019-2020^7^SHANTI NIVAS^MG ROAD^INDIRANAGAR^BENGALURU^15^560038^gopal@example.com^80^25255678^9876501284^N^^250000^240000^0^0^10/04/2019^40000^30/06/2019",
+                    "form15Hacs.txt", "000101^CUST84^HT5H000084^FD0009988784^INTEREST ON FIXED DEPOSIT^194A^40000"));
+                Assert.Equal("Failed During Importing", box?.Text);
+                ui.Close(box);
+                Assert.Equal(new[] { "1 | Basic | 6 | Date should be in dd-MM-yyyy" }, ErrorRows(ui));
+            }
+            Assert.DoesNotContain(Rows("DEDUCTEE"), r => new[] { "CUST81", "CUST82", "CUST83", "CUST84" }.Contains(r["REFERENCENO"]));
+        }
+
         [Fact]
         public void MistakeIsListedInErrorFileAndNothingIsImported()
         {
