@@ -188,7 +188,7 @@ namespace SampleForBulkImport
                     // advances it before reading, so inserting a field means updating every later
                     // block.
                     empColNumber = 0;//this value is used to get the column location where the referred value is found
-                    emp.RowNo = empColNumber + 1;
+                    emp.RowNo = lineNo + 1;
 
                     #region Branch Code
                     // Every row must have at least as many caret-separated fields as the highest
@@ -368,7 +368,7 @@ namespace SampleForBulkImport
                                 {
                                     if (PANds.ContainsValue(branchCode + "-" + PANoriginal))
                                     {
-                                        var PANdsReRecord = PANds.Where(q => q.Value.Contains(refNo + "-" + PANoriginal));
+                                        var PANdsReRecord = PANds.Where(q => q.Value == branchCode + "-" + PANoriginal);
                                         foreach (KeyValuePair<string, string> kif in PANdsReRecord)
                                         {
                                             string[] isy = kif.Key.Split('-');
@@ -489,10 +489,15 @@ namespace SampleForBulkImport
                     selectedField = emparray[empColNumber].Trim();
                     if (selectedField.Trim().Length > 0)
                     {
-                        // Dates are read as en-GB, day before month, so 05/04/2019 is 5 April. A
-                        // value that cannot be parsed throws instead of producing a row error.
-                        DateTime dt1 = DateTime.Parse(selectedField, ifp, System.Globalization.DateTimeStyles.NoCurrentDateDefault);
-                        emp.EmploymentFrom = dt1;
+                        // Dates are read as en-GB, day before month, so 05/04/2019 is 5 April.
+                        DateTime dt1;
+                        if (DateTime.TryParse(selectedField, ifp, System.Globalization.DateTimeStyles.NoCurrentDateDefault, out dt1))
+                            emp.EmploymentFrom = dt1;
+                        else
+                        {
+                            HasError = true;
+                            errorList.Add(CreateErrorSalaryDetail(lineNo + 1, (empColNumber + 1).ToString(), "Specify valid Employment From Date"));
+                        }
                     }
                     else
                     {
@@ -507,8 +512,13 @@ namespace SampleForBulkImport
                     selectedField = emparray[empColNumber];
                     if (selectedField.Trim().Length > 0)
                     {
-                        DateTime dt1 = DateTime.Parse(selectedField, ifp, System.Globalization.DateTimeStyles.NoCurrentDateDefault);
-                        if (ValidateEmploymentToDate(dt1))
+                        DateTime dt1;
+                        if (!DateTime.TryParse(selectedField, ifp, System.Globalization.DateTimeStyles.NoCurrentDateDefault, out dt1))
+                        {
+                            HasError = true;
+                            errorList.Add(CreateErrorSalaryDetail(lineNo + 1, (empColNumber + 1).ToString(), "Specify valid Employment To Date"));
+                        }
+                        else if (ValidateEmploymentToDate(dt1))
                         {
                             emp.EmploymentTo = dt1;
                         }
@@ -723,8 +733,8 @@ namespace SampleForBulkImport
                     empColNumber += 1;
                     selectedField = emparray[empColNumber].Trim();
                     // A blank amount counts as 0, and zero or negative amounts are stored as 0
-                    // rather than rejected.
-                    if (Convert.ToDecimal(selectedField.Length > 0 ? selectedField : "0") > 0)
+                    // rather than rejected. Text that is no number goes on to "Specify Valid Amount".
+                    if (selectedField.Length > 0 && (!decimal.TryParse(selectedField, out _) || Convert.ToDecimal(selectedField) > 0))
                     {
                         if (double.TryParse(selectedField, out valueCheck))
                         {
@@ -747,7 +757,7 @@ namespace SampleForBulkImport
                     //Taxable Allowance
                     empColNumber += 1;
                     selectedField = emparray[empColNumber].Trim();
-                    if (Convert.ToDecimal(selectedField.Length > 0 ? selectedField : "0") > 0)
+                    if (selectedField.Length > 0 && (!decimal.TryParse(selectedField, out _) || Convert.ToDecimal(selectedField) > 0))
                     {
                         if (double.TryParse(selectedField, out valueCheck))
                         {
@@ -772,7 +782,7 @@ namespace SampleForBulkImport
                     //Entertainment Allowance
                     empColNumber += 1;
                     selectedField = emparray[empColNumber].Trim();
-                    if (Convert.ToDecimal(selectedField.Length > 0 ? selectedField : "0") > 0)
+                    if (selectedField.Length > 0 && (!decimal.TryParse(selectedField, out _) || Convert.ToDecimal(selectedField) > 0))
                     {
                         Section16Details addSection16 = new Section16Details();
                         if (double.TryParse(selectedField, out valueCheck))
@@ -790,7 +800,7 @@ namespace SampleForBulkImport
                     //Entertainment Tax on Employment
                     empColNumber += 1;
                     selectedField = emparray[empColNumber].Trim();
-                    if (Convert.ToDecimal(selectedField.Length > 0 ? selectedField : "0") > 0)
+                    if (selectedField.Length > 0 && (!decimal.TryParse(selectedField, out _) || Convert.ToDecimal(selectedField) > 0))
                     {
                         Section16Details addSection16 = new Section16Details();
                         if (double.TryParse(selectedField, out valueCheck))
@@ -1001,10 +1011,8 @@ namespace SampleForBulkImport
                                 else
                                 {
 
-                                    // Reaching a section outside the 80C component list closes the
-                                    // current 80C group. The gathered components are totalled into
-                                    // one "80C" entry, and the component list is replaced with an
-                                    // empty one further down.
+                                    // Reaching a section outside the 80C component list totals
+                                    // the components gathered so far into one "80C" entry.
                                     ChapterVIADetails addSection6 = new ChapterVIADetails();
                                     if (c80CDetails != null)
                                     {
@@ -1040,10 +1048,9 @@ namespace SampleForBulkImport
                                             TotalQualifyingAmount80C += _QualifyingAmount80C;
                                     }
 
-                                    // From here on the next 80C group starts empty.
-                                    // salaryDetails.C80CDetails still holds the list that was
-                                    // assigned before the loop.
-                                    c80CDetails = new List<CVIA80C>();
+                                    // Later 80C components join salaryDetails.C80CDetails too, so
+                                    // the next summary totals every component of the row.
+                                    c80CDetails = salaryDetails.C80CDetails;
 
 
                                     if (remarks.Length > 0)
@@ -1097,12 +1104,10 @@ namespace SampleForBulkImport
                                                 else if (tmpSectionName == "80D" && seniorCitizen.Trim().ToUpper() == "N")
                                                 {
                                                     // The cap is 100000 when Senior Citizen is "N". The
-                                                    // test adds the running 80D total to a gross that
-                                                    // already contains it. Example: a first 80D of 30000
-                                                    // and a second of 50000 give a gross of 80000. The
-                                                    // test then compares 110000 with the cap, so the
-                                                    // entry is set to 100000.
-                                                    if (addSection6.GrossAmount + TotalQualifyingAmount80CCC > 100000)
+                                                    // gross already holds the running 80D total. Example:
+                                                    // a first 80D of 30000 and a second of 50000 give a
+                                                    // gross of 80000, within the cap.
+                                                    if (addSection6.GrossAmount > 100000)
                                                     {
                                                         addSection6.DeductibleAmount = 100000;
                                                         addSection6.QualifyingAmount = 100000;
@@ -1120,7 +1125,7 @@ namespace SampleForBulkImport
                                                 {
                                                     // For "SC" and "VSC" the combined 80D cap used here
                                                     // is 60000.
-                                                    if (addSection6.GrossAmount + TotalQualifyingAmount80CCC > 60000)
+                                                    if (addSection6.GrossAmount > 60000)
                                                     {
                                                         addSection6.DeductibleAmount = 60000;
                                                         addSection6.QualifyingAmount = 60000;
@@ -1430,7 +1435,7 @@ namespace SampleForBulkImport
                     #region Conveyance
                     empColNumber += 1;
                     selectedField = emparray[empColNumber].Trim();
-                    if (Convert.ToDecimal(selectedField.Length > 0 ? selectedField : "0") > 0)
+                    if (selectedField.Length > 0 && (!decimal.TryParse(selectedField, out _) || Convert.ToDecimal(selectedField) > 0))
                     {
                         if (double.TryParse(selectedField, out valueCheck))
                         {
@@ -1456,7 +1461,7 @@ namespace SampleForBulkImport
                     double OtherBenefitsTotal = 0;
                     // Other Benefits is the sum of three consecutive columns. Example: 1000, blank
                     // and 500 give 1500. OtherBenefitsTotal carries the running sum between them.
-                    if (Convert.ToDecimal(selectedField.Length > 0 ? selectedField : "0") > 0)
+                    if (selectedField.Length > 0 && (!decimal.TryParse(selectedField, out _) || Convert.ToDecimal(selectedField) > 0))
                     {
                         if (double.TryParse(selectedField, out valueCheck))
                         {
@@ -1478,7 +1483,7 @@ namespace SampleForBulkImport
 
                     selectedField = emparray[empColNumber].Trim();
 
-                    if (Convert.ToDecimal(selectedField.Length > 0 ? selectedField : "0") > 0)
+                    if (selectedField.Length > 0 && (!decimal.TryParse(selectedField, out _) || Convert.ToDecimal(selectedField) > 0))
                     {
                         if (double.TryParse(selectedField, out valueCheck))
                         {
@@ -1500,7 +1505,7 @@ namespace SampleForBulkImport
 
                     selectedField = emparray[empColNumber].Trim();
 
-                    if (Convert.ToDecimal(selectedField.Length > 0 ? selectedField : "0") > 0)
+                    if (selectedField.Length > 0 && (!decimal.TryParse(selectedField, out _) || Convert.ToDecimal(selectedField) > 0))
                     {
                         if (double.TryParse(selectedField, out valueCheck))
                         {
@@ -1540,7 +1545,11 @@ namespace SampleForBulkImport
                     for (; sectionColNo < 120; sectionColNo += 2, sectionColNo++)
                     {
                         selectedField = Convert.ToString(emparray[sectionColNo].Trim());
-                        amount = emparray[sectionColNo + 1].Trim() == "" ? 0 : Convert.ToDouble(emparray[sectionColNo + 1].ToString());
+                        if (!double.TryParse(emparray[sectionColNo + 1].Trim() == "" ? "0" : emparray[sectionColNo + 1], out amount))
+                        {
+                            HasError = true;
+                            errorList.Add(CreateErrorSalaryDetail(lineNo + 1, (sectionColNo + 2).ToString(), "Section 10 - Specify Valid Amount"));
+                        }
                         remarks = Convert.ToString(emparray[sectionColNo + 2]).Trim();
 
                         // Whatever the remaining terms say, only a non-zero amount lets a triplet

@@ -159,7 +159,7 @@ namespace SampleForBulkImport
                                                DEDUCTEEID = c.row.ded.Field<int>("DEDUCTEEID"),
                                                DESIGNATION = c.row.sal.employee.Designation,
                                                DEDUCTEENAME = c.row.sal.employee.DeducteeName.Trim().Length == 0 ? "NO NAME" : c.row.sal.employee.DeducteeName.Trim(),
-                                               PAN = c.row.sal.employee.PAN.Trim().Length == 0 ? "PANNOTAVBL" : ((c.row.sal.employee.PAN.Trim() != "PANAPPLIED" || c.row.sal.employee.PAN.Trim() != "PANINVALID" || c.row.sal.employee.PAN.Trim() != "PANNOTAVBL") ? (c.validPAN ? c.row.sal.employee.PAN.Trim() : "PANINVALID") : c.row.sal.employee.PAN.Trim().ToUpper()),
+                                               PAN = c.row.sal.employee.PAN.Trim().Length == 0 ? "PANNOTAVBL" : ((c.row.sal.employee.PAN.Trim() != "PANAPPLIED" && c.row.sal.employee.PAN.Trim() != "PANINVALID" && c.row.sal.employee.PAN.Trim() != "PANNOTAVBL") ? (c.validPAN ? c.row.sal.employee.PAN.Trim() : "PANINVALID") : c.row.sal.employee.PAN.Trim().ToUpper()),
                                                PANREFERENCE = (c.row.sal.employee.PAN.Trim() == "PANAPPLIED" || c.row.sal.employee.PAN.Trim() == "PANINVALID" || c.row.sal.employee.PAN.Trim() == "PANNOTAVBL" || c.row.sal.employee.PAN.Trim().Length == 0 || !c.validPAN) ? c.row.ded.Field<string>("PANREFERENCE").Length > 0 ? c.row.ded.Field<string>("PANREFERENCE") : GetPanRefernce(c.row.ded.Field<string>("REFERENCENO").ToString(), Common.ConvertToInt(c.row.ded.Field<string>("BRANCHCODE"))) : string.Empty,
                                                GENDER = (int)c.row.sal.employee.Gender,
                                                SENIORCITIZEN = c.row.sal.employee.SeniorCitizen,
@@ -309,7 +309,7 @@ namespace SampleForBulkImport
                                                 PFINEXCESSOF12PERC = j1.salaryDetails.PFInExcessOf12Perc,
                                                 EXCESSINTERESTCREDITED = j1.salaryDetails.ExcessInterestCredited,
                                                 TAXABLEPERQUISITES = j1.salaryDetails.TaxablePerquisites,
-                                                TAXABLEPFEXCEEDINGRS150000 = j1.salaryDetails.TaxablePerquisites,
+                                                TAXABLEPFEXCEEDINGRS150000 = j1.salaryDetails.PFInExcessOf12Perc,
                                                 EXEMPTEDALLOWANCES = j1.salaryDetails.ExemptedAllowances,
                                                 GROSSSALARY = j1.salaryDetails.GrossSalary,
                                                 DEDUCTIONUNDERSECTION16 = j1.salaryDetails.DeductionUnderSection16,
@@ -431,6 +431,8 @@ namespace SampleForBulkImport
 
                 if (ListExistReferatblFif.Count > 0)
                     breaks = !new Finacle_Import.DB().BulkInsert(ToNullDataTable(ListExistReferatblFif), "SECTION16DETAIL");
+                if (breaks)
+                    return breaks;
 
 
                 // Section 10 entries are flattened and joined the same way, and their remarks are

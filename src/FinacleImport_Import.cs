@@ -205,7 +205,7 @@ namespace SampleForBulkImport
                     else if (isSuperSenior)
                     {
                         _12toT1 = 5 * 100000;
-                        _T1toT2 = 3 * 10000;
+                        _T1toT2 = 3 * 100000;
                         _T2toT3 = 8 * 100000;
                     }
                     else
@@ -214,14 +214,14 @@ namespace SampleForBulkImport
                         {
                             _12toT1 = 1.8 * 100000;
                             _T1toT2 = 3.2 * 100000;
-                            _T2toT3 = 5 * 100000;
+                            _T2toT3 = 3 * 100000;
                             _GTT3 = 8 * 100000;
                         }
                         else
                         {
                             _12toT1 = 1.9 * 100000;
                             _T1toT2 = 3.1 * 100000;
-                            _T2toT3 = 5 * 100000;
+                            _T2toT3 = 3 * 100000;
                             _GTT3 = 8 * 100000;
                         }
                     }
@@ -299,9 +299,9 @@ namespace SampleForBulkImport
                     break;
 
             }
-            // Band widths inside each branch use fixed amounts (2 lakh, 2.5 lakh, 5 lakh) instead
-            // of the slab variables. Example for a non-senior in 2015 with 600000 income: 350000
-            // is over 250000, so 25000 at 10%, then 100000 at 20% is 20000, for a total of 45000.
+            // _T1toT2 and _T2toT3 are the widths of the 10% and 20% bands (the 20% band for a super
+            // senior is _T1toT2). Example for a non-senior in 2015 with 600000 income: 350000 is
+            // over 250000, so 25000 at 10%, then 100000 at 20% is 20000, for a total of 45000.
             if (IsSenior)
             {
                 if (totalTaxableIncome > _12toT1)
@@ -309,13 +309,13 @@ namespace SampleForBulkImport
                     double _T1toE = (totalTaxableIncome - _12toT1);
                     if (_T1toE > _T1toT2)
                     {
-                        double _T2toE = _T1toE - 2 * 100000;
-                        assessmentYearTax.Add((0.1 * 2 * 100000));
+                        double _T2toE = _T1toE - _T1toT2;
+                        assessmentYearTax.Add((0.1 * _T1toT2));
 
                         if (_T2toE > _T2toT3)
                         {
-                            double GTT3 = _T2toE - 5 * 100000;
-                            assessmentYearTax.Add((0.2 * 5 * 100000));
+                            double GTT3 = _T2toE - _T2toT3;
+                            assessmentYearTax.Add((0.2 * _T2toT3));
                             // Reaching the 30% band clears rebateIsValid, which stops the 20%
                             // override further down.
                             rebateIsValid = false;
@@ -336,8 +336,8 @@ namespace SampleForBulkImport
                     double _T1toE = (totalTaxableIncome - _12toT1);
                     if (_T1toE > _T1toT2)
                     {
-                        double GTT3 = _T1toE - 5 * 100000;
-                        assessmentYearTax.Add((0.2 * 5 * 100000));
+                        double GTT3 = _T1toE - _T1toT2;
+                        assessmentYearTax.Add((0.2 * _T1toT2));
                         rebateIsValid = false;
                         assessmentYearTax.Add(GTT3 * .3);
                     }
@@ -352,13 +352,13 @@ namespace SampleForBulkImport
                     double _T1toE = (totalTaxableIncome - _12toT1);
                     if (_T1toE > _T1toT2)
                     {
-                        double _T2toE = _T1toE - 2.5 * 100000;
-                        assessmentYearTax.Add((0.1 * 2.5 * 100000));
+                        double _T2toE = _T1toE - _T1toT2;
+                        assessmentYearTax.Add((0.1 * _T1toT2));
 
                         if (_T2toE > _T2toT3)
                         {
-                            double GTT3 = _T2toE - 5 * 100000;
-                            assessmentYearTax.Add((0.2 * 5 * 100000));
+                            double GTT3 = _T2toE - _T2toT3;
+                            assessmentYearTax.Add((0.2 * _T2toT3));
                             rebateIsValid = false;
                             assessmentYearTax.Add(GTT3 * .3);
                         }
@@ -388,16 +388,15 @@ namespace SampleForBulkImport
                 _rebate = 2500;
 
             // The rebate applies only when income is above 200000 and at most 500000. From 2015
-            // on, it also needs an invalid PAN, because a valid PAN zeroes it. It is capped at the
-            // income.
+            // on, an invalid PAN zeroes it. It is capped at the tax.
             if (totalTaxableIncome > 200000 && totalTaxableIncome <= 500000)
             {
-                if ((IsInvalidPAN == false && Common.ConvertToInt(selectedFinYear) > 2014))
+                if ((IsInvalidPAN && Common.ConvertToInt(selectedFinYear) > 2014))
                     _rebate = 0;
                 else
                 {
-                    if (totalTaxableIncome < _rebate)
-                        _rebate = totalTaxableIncome;
+                    if (finalValue < _rebate)
+                        _rebate = finalValue;
                 }
             }
             else
@@ -417,8 +416,7 @@ namespace SampleForBulkImport
             }
             double rebateDisquilification = 0.0;
 
-            // This amount is subtracted from income only in the 20% override, and stays zero when
-            // the PAN is valid.
+            // This amount is subtracted from income in the 20% override for an invalid PAN.
             if ((IsInvalidPAN && IsSenior))
             {
                 rebateDisquilification = 3 * 100000;
@@ -436,10 +434,10 @@ namespace SampleForBulkImport
             // zero.
             if (finalValue > 0)
             {
-                // With a valid PAN and no 30% band, an effective rate under 20% replaces the tax
-                // with 20% of the whole income and drops cess. Example: 45000 on 600000 is 7.5%,
-                // so the tax becomes 120000.
-                if (((finalValue / totalTaxableIncome) * 100) < 20 && rebateIsValid == true && IsInvalidPAN == false)
+                // With an invalid PAN and no 30% band, an effective rate under 20% replaces the tax
+                // with 20% of the income above rebateDisquilification and drops cess. Example:
+                // 45000 on 600000 is 7.5%, so the tax becomes 20% of 350000, 70000.
+                if (((finalValue / totalTaxableIncome) * 100) < 20 && rebateIsValid == true && IsInvalidPAN)
                 {
                     eduCess = 0;
                     finalValue = (totalTaxableIncome - rebateDisquilification) * 0.2;

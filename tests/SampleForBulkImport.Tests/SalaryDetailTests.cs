@@ -125,6 +125,44 @@ namespace SampleForBulkImport.Tests
         }
 
         [Fact]
+        public void DeductionsAreTotalledWhateverTheirColumnOrder()
+        {
+            // 80D for self and for parents, then PPF after them; conveyance 5000 as a perquisite.
+            Imported(With(Emp001, 2, "EMP201", 4, "ABCPK2011L", 21, "Medical Ins. Prem. (For Self & Dependent) **", 22, "30000",
+                23, "Medical Insurance Prem. (For Parents) **", 24, "50000", 25, "P.P.F. #", 26, "100000", 62, "5000"));
+
+            var s = Assert.Single(Rows("SALARYDETAIL"), r => Equals(r["DEDUCTEEID"], Employee("EMP201", 1)["DEDUCTEEID"]));
+            var id = s["SALARYDETAILID"];
+            Assert.Equal(new[] { "3|100000|100000|100000", "6|80000|80000|80000" },
+                Children("CHAPTERVIADETAIL", "SALARYDETAILID", id, "SALARYSECTIONID", "GROSSAMOUNT", "QUALIFYINGAMOUNT", "DEDUCTIBLEAMOUNT"));
+            Assert.Equal(new[] { "2|100000|100000|100000" },
+                Children("CVIA80CDET", "CHAPTERVIADETAILID", Chapter80C(id), "CVIA80CID", "GROSSAMOUNT", "QUALIFYINGAMOUNT", "DEDUCTIBLEAMOUNT"));
+            Assert.Equal(new object[] { 5000.0, 0.0 }, new[] { s["TAXABLEPERQUISITES"], s["TAXABLEPFEXCEEDINGRS150000"] });
+        }
+
+        [Fact]
+        public void MalformedValuesAreListedNotThrown()
+        {
+            var (box, link) = Import(With(Emp001, 2, "EMP301", 4, "ABCPK3011L"),
+                With(Emp001, 2, "EMP302", 4, "ABCPK3011L"),
+                With(Emp001, 2, "EMP303", 4, "ABCPK3031L", 16, "ABC"),
+                With(Emp001, 2, "EMP304", 4, "ABCPK3041L", 7, "xx/04/2019"),
+                With(Emp001, 2, "EMP305", 4, "ABCPK3051L", 69, "abc"));
+
+            Assert.Equal("Failed During Importing", box?.Text);
+            Assert.True(link);
+            Assert.DoesNotContain(Rows("DEDUCTEE"), r => ((string)r["REFERENCENO"]).StartsWith("EMP30"));
+            var html = XDocument.Load(Path.Combine(site.TextImport("2019-20"), "ErrorsSalaryDetail.html"));
+            Assert.Equal(new[]
+            {
+                "2|4|Given PAN (ABCPK3011L) is already Specified to EMP301 'Reference No. in import file for same branch'. 'Reference No.' given in Import file is EMP302.",
+                "3|16|Specify Valid Amount",
+                "4|7|Specify valid Employment From Date",
+                "5|69|Section 10 - Specify Valid Amount",
+            }, html.Descendants("tr").Skip(1).Select(tr => string.Join("|", tr.Elements("td").Select(td => td.Value))));
+        }
+
+        [Fact]
         public void MistakeIsListedAndNothingImported()
         {
             int before = Rows("SALARYDETAIL").Count;
