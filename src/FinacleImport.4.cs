@@ -18,9 +18,9 @@ namespace SampleForBulkImport
 				// The three placeholder values mark rows without a usable PAN, so those rows are
 				// left out of the name check.
 				List<DeductionDetail> dtDuplicatePAN = deductions.Where(item => item.PAN == "PANNOTAVBL" || item.PAN == "PANAPPLIED" || item.PAN == "PANINVALID").OrderBy(item => item.PAN).ToList();
-				// Sorting by PAN puts equal PANs next to each other, so one pass can compare each
-				// row with the first row of its run.
-				dtDuplicatePAN = deductions.Except(dtDuplicatePAN).OrderBy(item => item.PAN).ToList();
+				// Sorting by PAN and branch puts equal PANs of a branch next to each other, so one
+				// pass can compare each row with the first row of its run.
+				dtDuplicatePAN = deductions.Except(dtDuplicatePAN).OrderBy(item => item.PAN).ThenBy(item => item.BranchID).ToList();
 				if(dtDuplicatePAN.Count>0)
 				{
 					// The first row becomes the reference before the loop; since the loop starts

@@ -120,6 +120,19 @@ namespace SampleForBulkImport.Tests
         }
 
         [Fact]
+        public void NameMismatchOfOnePanInABranchIsListedWhenAnotherBranchComesBetween()
+        {
+            string Kiran(string branch, string name) =>
+                Line(branch, "92B", "SAL007", name, "SALPK7777E", "M", "N", "01/04/2019", "7 HILL ROAD", "KOCHI", "32", "682001", "30000", "30/04/2019");
+            var run = Import(box => DialogResult.OK, Kiran("000101", "KIRAN DEV"), Kiran("000102", "KIRAN DEV"), Kiran("000101", "KIRAN DEVAN"));
+
+            Assert.Equal("Errors found during import..", run.status);
+            Assert.Contains("Deductee Name Mismatch Found; For PAN : SALPK7777E in reference line 1, Name given is 'KIRAN DEV'; In line 3 Name is given as 'KIRAN DEVAN'",
+                File.ReadAllText(Path.Combine(site.ExeFolder, "SalaryErrorList.html")));
+            Assert.DoesNotContain(Rows("DEDUCTEE"), r => Equals(r["REFERENCENO"], "SAL007"));
+        }
+
+        [Fact]
         public void MistakeImportsNothingAndListsTheError()
         {
             var run = Import(box => DialogResult.OK,
