@@ -72,11 +72,7 @@ namespace SampleForBulkImport
         private FieldInfo address1Field = new FieldInfo { StartIndex = 149, Length = 20 };
         private FieldInfo address2Field = new FieldInfo { StartIndex = 169, Length = 25 };
         private FieldInfo address3Field = new FieldInfo { StartIndex = 194, Length = 25 };
-        private FieldInfo address4Field = new FieldInfo { StartIndex = 219, Length = 23 };
-        /// <summary>
-        /// The state field starts at 241, one character before address4 (219 + 23 = 242) ends, so
-        /// that character is read into both.
-        /// </summary>
+        private FieldInfo address4Field = new FieldInfo { StartIndex = 219, Length = 22 };
         private FieldInfo stateField = new FieldInfo { StartIndex = 241, Length = 50 };
         private FieldInfo pincodeField = new FieldInfo { StartIndex = 291, Length = 6 };
         private FieldInfo TDSScheme = new FieldInfo { StartIndex = 297, Length = 5 };
@@ -222,7 +218,7 @@ namespace SampleForBulkImport
                 // carries over.
                 HasWarningError = false;
                 SetDefaultValues();
-                string sourceFilePath = txtPath.Text.Trim();
+                string sourceFilePath = this.sourceFilePath;
 
                 // The same radio checks as btnLoad_Click choose the importer, so the two chains
                 // have to stay in step; anything not matched here falls through to the
@@ -316,6 +312,7 @@ namespace SampleForBulkImport
         private void RefreshStatus()
         {
             lblStatus.Text = _status;
+            lblStatus.Visible = true;
             lblStatus.Refresh();
         }
 

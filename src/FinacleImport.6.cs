@@ -227,8 +227,7 @@ namespace SampleForBulkImport
                 // Deductor entries are "CODE-CATEGORY-STATEID", with at least three dash-separated
                 // parts each.
                 var deductorCodes = depBranchCodes.Split(',').Where(ded => ded != "").Select(ded => new { CODE = ded.Split('-')[0], CATEGORY = ded.Split('-')[1], STATEID = ded.Split('-')[2] }).ToList();
-                // statecode starts at 1 and is never reset between rows, so a row that doesn't set
-                // it reuses the value left by an earlier row.
+                // statecode is reset to 1 for each row, and a category 2 deductor branch sets it.
                 int statecode = 1, count = 0;
                 int branchQuarter = (int)FindQuarter(month);
                 string currentRow;
@@ -236,6 +235,7 @@ namespace SampleForBulkImport
                 // HasValidData decides through Fileflag whether the file is processed at all. When
                 // it is false, no row is read and nothing is imported.
                 HasValidData(bpath + "\\Finacle_" + month + ".txt", cpf, branchCodes.Split(','), out Fileflag);
+                isbLast = Fileflag;
                 if (Fileflag)
                 {
                     while ((currentRow = p_file.ReadLine()) != null)
@@ -293,6 +293,7 @@ namespace SampleForBulkImport
 
                             if (!isError)
                                 isError = true;
+                            isbLast = false;
                             count++;
                             continue;
                         }
@@ -336,19 +337,20 @@ namespace SampleForBulkImport
                             worker.ReportProgress(1);
                             _errorMsg = "Creating Error List..";
                             isError = true;
+                            isbLast = false;
                             continue;
                         }
                         else
                         {
                             branchID = valBranchCodes[id].ID;
+                            statecode = 1;
 
                             int idx = deductorCodes.FindIndex(item => item.CODE == branchCode.Trim());
 
                             if (idx != -1)
                             {
-                                // This searches for any deductor entry with category 2, not only
-                                // the one matched by branch code.
-                                int idx1 = deductorCodes.FindIndex(item => Convert.ToInt32(item.CATEGORY) == 2);
+                                // The matched deductor entry has to be of category 2.
+                                int idx1 = Convert.ToInt32(deductorCodes[idx].CATEGORY) == 2 ? idx : -1;
 
                                 if (idx1 != -1)
                                     statecode = Convert.ToInt32(deductorCodes[idx].STATEID);
@@ -468,7 +470,7 @@ namespace SampleForBulkImport
                                 {
                                     // Outside interest payments, 194A and 195 are refused
                                     // outright, before the section lookup.
-                                    if (section.ToUpper() == "194A" || section.ToUpper() == "195")
+                                    if (section.Trim().ToUpper() == "194A" || section.Trim().ToUpper() == "195")
                                     {
                                         Fileflag = true;
                                         errorList.Add(CreateError(count + 1, "Section should be other than 194A and 195.", additionalField1, branchCode));
@@ -477,8 +479,8 @@ namespace SampleForBulkImport
                                     else
                                     {
                                         // The comparison is case-sensitive against the names built
-                                        // in taxForms.
-                                        int idx2 = taxForms.FindIndex(obj => obj.section == section);
+                                        // in taxForms, both trimmed.
+                                        int idx2 = taxForms.FindIndex(obj => obj.section.Trim() == section.Trim());
 
                                         if (idx2 == -1)
                                         {
@@ -531,8 +533,8 @@ namespace SampleForBulkImport
 
                                 if (paymentDate.Length > 0)
                                 {
-                                    // Any text that DateTime.TryParse accepts under the current
-                                    // culture passes here. The format argument is not applied.
+                                    // Any text that DateTime.TryParse accepts as an en-GB date
+                                    // passes here. The format argument is not applied.
                                     if (!TryParseExactFormat(paymentDate, "dd/MM/yyyy"))
                                     {
                                         Fileflag = true;
@@ -542,7 +544,7 @@ namespace SampleForBulkImport
                                     else
                                     {
                                         // The date must fall in the calendar month being imported.
-                                        if (!ValidatePaidDate(Convert.ToDateTime(paymentDate)))
+                                        if (!ValidatePaidDate(Convert.ToDateTime(paymentDate, new System.Globalization.CultureInfo("en-GB"))))
                                         {
                                             Fileflag = true;
                                             // Months April to December belong to finYear, and
@@ -663,9 +665,10 @@ namespace SampleForBulkImport
         /// </summary>
         private bool TryParseExactFormat(string date, string format)
         {
-            // The format argument is not used. Only general parseability is tested.
+            // The format argument is not used. Only parseability as an en-GB (day-first) date is
+            // tested, whatever the machine's culture.
             DateTime result;
-            if (DateTime.TryParse(date, out result))
+            if (DateTime.TryParse(date, new System.Globalization.CultureInfo("en-GB"), System.Globalization.DateTimeStyles.None, out result))
             {
                 return true;
             }

@@ -206,6 +206,7 @@ namespace SampleForBulkImport
                                     else
                                     {
                                         branchID = getBranches[branchIndex].ID;
+                                        stateID = 1;
                                         var branchindex = getDedBranches.FindIndex(item => item.CODE == branchCode.Trim());
                                         if (branchindex != -1)
                                         {
@@ -219,9 +220,7 @@ namespace SampleForBulkImport
                                         {
                                             // A state name that matches the State list wins.
                                             // Otherwise the state of the deductor branch is used,
-                                            // or 1 if that branch has no entry. stateID is not
-                                            // reset between lines, so a row can inherit the value
-                                            // from an earlier row's branch.
+                                            // or 1 if that branch has no entry.
                                             currentrow = currentrow + "µ" + getStates.Find(item => item.StateName == state.Trim()).StateID;
                                         }
                                         else

@@ -735,8 +735,8 @@ namespace SampleForBulkImport
         }
 
         /// <summary>
-        /// April to December returns the calendar year. January to March returns the next year, so
-        /// a date in February 2020 gives "2021".
+        /// April to December returns the calendar year. January to March returns the year before, so
+        /// a date in February 2020 gives "2019", the year that financial year starts in.
         /// </summary>
         string GetFinYear(DateTime currentDate)
         {
@@ -745,7 +745,7 @@ namespace SampleForBulkImport
             if (currentMonth >= 4 && currentMonth <= 12)
                 return currentYear.ToString();
             else
-                return (currentYear + 1).ToString();
+                return (currentYear - 1).ToString();
         }
 
         void CreateFolder(string path)
@@ -953,6 +953,8 @@ namespace SampleForBulkImport
                         _errorMsg = "Creating Error List..";
                         hasValidStruct = false;
                         errorList.Add(CreateError(totalCount + 1, "Data not as per Format", additionalField1, "NA"));
+                        totalCount++;
+                        continue;
                     }
 
                     branchCode = line.Substring(branchCodeField.StartIndex, branchCodeField.Length);

@@ -54,14 +54,14 @@ namespace SampleForBulkImport
         {
             // Builds the lookup table of financial-year months that the month combo binds to.
             // Every column is a string, so callers convert Month and Quarter back to numbers.
-            // Example: month 1 maps to quarter 4, and April has no row, so a salary row for month
-            // 4 finds no match in the later joins.
+            // Example: month 1 maps to quarter 4.
             dtFinacleMonths = new DataTable();
             dtFinacleMonths.Columns.Add(new DataColumn("Month"));
             dtFinacleMonths.Columns.Add(new DataColumn("MonthCaption"));
             dtFinacleMonths.Columns.Add(new DataColumn("QuarterEndDate"));
             dtFinacleMonths.Columns.Add(new DataColumn("QuarterCaption"));
             dtFinacleMonths.Columns.Add(new DataColumn("Quarter"));
+            dtFinacleMonths.Rows.Add(new object[] { 4, "April", "30-Jun-2013", "Apr - Jun", Convert.ToString(1) });
             dtFinacleMonths.Rows.Add(new object[] { 5, "May", "30-Jun-2013", "Apr - Jun" , Convert.ToString(1)});
             dtFinacleMonths.Rows.Add(new object[] { 6, "June", "30-Jun-2013", "Apr - Jun", Convert.ToString(1) });
             dtFinacleMonths.Rows.Add(new object[] { 7, "July", "30-Sep-2013", "Jul - Sep" , Convert.ToString(2) });

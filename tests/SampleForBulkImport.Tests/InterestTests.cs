@@ -96,6 +96,34 @@ namespace SampleForBulkImport.Tests
         }
 
         [Fact]
+        public void BlankLineAndSection194AOutsideInterestAreListed()
+        {
+            // A blank line in a term deposit file; 194A (padded to the five-character column) in an other than term deposit file.
+            Assert.Null(Import("rbtnInterestPayment", Line("000101", "BL RAMESH KUMAR", "15", "12500.00", "1250.00", "TDREG", "ABCPK1234F"), "",
+                Line("000102", "BL ANIL RAO", "16", "900.00", "90.00", "TDREG", "ABCPA1111F")));
+            Assert.Contains("<td>2</td><td>NA</td><td>Data not as per Format</td>", File.ReadAllText(Path.Combine(site.ExeFolder, "FinacleErrorList.html")));
+            Assert.Null(Import("rdbtnOtherThanTermDeposit", Line("000101", "BL SITA DEVI", "15", "60000.00", "6000.00", "194A ", "BCDPS2345M")));
+            Assert.Contains("<td>1</td><td>000101</td><td>Section should be other than 194A and 195.</td>", File.ReadAllText(Path.Combine(site.ExeFolder, "FinacleErrorList.html")));
+            Assert.DoesNotContain(Rows("DEDUCTEE"), r => ((string)r["DEDUCTEENAME"]).StartsWith("BL "));
+        }
+
+        [Fact]
+        public void DayFirstDatesImportOnAMonthFirstMachine()
+        {
+            var culture = System.Globalization.CultureInfo.DefaultThreadCurrentCulture;
+            System.Globalization.CultureInfo.DefaultThreadCurrentCulture = new System.Globalization.CultureInfo("en-US");
+            try
+            {
+                Imported("rbtnInterestPayment", Line("000101", "US RAMESH KUMAR", "15", "12500.00", "1250.00", "TDREG", "ABCPK1234F"));
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.DefaultThreadCurrentCulture = culture;
+            }
+            Stored("000101", 1, "US RAMESH KUMAR", "ABCPK1234F", 10, 12500, 1250, 15);
+        }
+
+        [Fact]
         public void RefusedSchemesAreListedAndNothingImported()
         {
             // 50 errors are written by the flush for multiples of 50, which alone must show View Errors.
