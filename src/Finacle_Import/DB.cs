@@ -75,7 +75,7 @@ namespace Finacle_Import
                         bulk.WriteToServer(reader);
                         table = null;
                         reader = null;
-                        bulk = null;
+                        bulk.Close();
                     }
                     result = true;
                 }
@@ -89,7 +89,7 @@ namespace Finacle_Import
                 finally
                 {
                     if (reader != null) { reader = null; }
-                    if (bulk != null) { bulk = null; }
+                    if (bulk != null) { bulk.Close(); }
                     if (cn != null) { cn.Dispose(); }
                 }
             }
@@ -161,7 +161,9 @@ namespace Finacle_Import
             cmd.Connection = con;
             con.Open();
             cmd.CommandTimeout = 900;
-            // Parameters are added to the shared cmd field, not to a new command.
+            // Parameters are added to the shared cmd field, not to a new command, so earlier ones
+            // are cleared first.
+            cmd.Parameters.Clear();
             cmd.Parameters.Add(new SqlParameter("@BRANCHID", branchID));
             SqlDataReader dr = cmd.ExecuteReader();
             if (dr != null)
@@ -204,6 +206,7 @@ namespace Finacle_Import
             cmd.CommandText = "USP_TDS_SaveOltasDetails";
             cmd.Connection = con;
             con.Open();
+            cmd.Parameters.Clear();
             cmd.Parameters.Add(new SqlParameter("@DETAILS", details));
             cmd.ExecuteNonQuery();
             con.Close();
@@ -237,6 +240,7 @@ namespace Finacle_Import
             if (dr != null) dr.Close();
             dr.Dispose();
             cmd.Dispose();
+            con.Close();
             return stateList;
         }
 
@@ -271,7 +275,9 @@ namespace Finacle_Import
             cmd.CommandTimeout = 900;
             // The result is Convert.ToString of the scalar, so no row gives an empty string rather
             // than null.
-            return Convert.ToString(cmd.ExecuteScalar());
+            string codes = Convert.ToString(cmd.ExecuteScalar());
+            con.Close();
+            return codes;
         }
 
         public string GetDeductorBranches()
@@ -282,7 +288,9 @@ namespace Finacle_Import
             cmd.CommandType = CommandType.StoredProcedure;
             cmd.CommandText = "USP_TDS_GetDeductorBranches";
             cmd.CommandTimeout = 900;
-            return Convert.ToString(cmd.ExecuteScalar());
+            string codes = Convert.ToString(cmd.ExecuteScalar());
+            con.Close();
+            return codes;
         }
         #region Deductee
         /// <summary>
@@ -563,6 +571,10 @@ namespace Finacle_Import
             {
                 retValue = false;
             }
+            finally
+            {
+                con.Close();
+            }
             return retValue;
         }
 
@@ -645,6 +657,10 @@ namespace Finacle_Import
             catch (Exception)
             {
                 retValue = false;
+            }
+            finally
+            {
+                con.Close();
             }
             return retValue;
         }
@@ -759,8 +775,10 @@ namespace Finacle_Import
             }
             if (dr != null)
             {
+                dr.Close();
                 cmdLocal.Dispose();
             }
+            con.Close();
             return taxSectionList;
         }
 
@@ -855,6 +873,10 @@ namespace Finacle_Import
             catch (Exception)
             {
                 retValue = false;
+            }
+            finally
+            {
+                con.Close();
             }
 
             return retValue;
@@ -1320,10 +1342,10 @@ namespace Finacle_Import
             {
                 cmd.CommandType = CommandType.StoredProcedure;
                 cmd.Parameters.Add(new SqlParameter("@FORMTYPE", FormType));
-                // The reader is read to the end here. Its connection closes only when the reader
-                // is closed.
+                // The reader is read to the end here, then closed, which closes its connection.
                 DbDataReader rdr = GetDataReader(cmd);
                 Dictionary<string, string> Pan = GetAllPANUIN(rdr);
+                rdr.Close();
                 return Pan;
             }
         }
@@ -1350,6 +1372,7 @@ namespace Finacle_Import
                 cmd.CommandType = CommandType.StoredProcedure;
                 DbDataReader rdr = GetDataReader(cmd);
                 Dictionary<string, string> Pan = GetPan(rdr);
+                rdr.Close();
                 return Pan;
             }
         }
@@ -1657,6 +1680,7 @@ namespace Finacle_Import
                 cmd.CommandType = CommandType.StoredProcedure;
                 DbDataReader rdr = GetDataReader(cmd);
                 Dictionary<string, string> Pan = GetPan(rdr);
+                rdr.Close();
                 return Pan;
             }
         }
@@ -1671,6 +1695,8 @@ namespace Finacle_Import
             cmd.CommandText = "USP_TDS_GETPANREFNOANDBRANCH";
             DbDataReader rdr = GetDataReader(cmd);
             Dictionary<string, string> PanRef = GetAllPANRefNoCollection(rdr);
+            rdr.Close();
+            cmd.Dispose();
             return PanRef;
         }
 
