@@ -75,7 +75,6 @@ namespace Finacle_Import
                         bulk.WriteToServer(reader);
                         table = null;
                         reader = null;
-                        bulk.Close();
                     }
                     result = true;
                 }
