@@ -12,7 +12,6 @@ using Jalsano.TDS.BusinessObjects.Form15GH;
 using Jalsano.TDS.BusinessObjects.Members;
 using Jalsano.TDS.BusinessObjects.Deductee;
 using System.Linq;
-using System.Collections.Generic;
 using Jalsano.TDS.BusinessObjects.Company;
 
 namespace SampleForBulkImport
