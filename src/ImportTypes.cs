@@ -215,19 +215,19 @@ namespace SampleForBulkImport
         /// </summary>
         public override int GetHashCode()
         {
-            int hashFileCode = BranchCode == null ? 0 : BranchCode.GetHashCode();
-            int hashPaymentYear = DeducteeName == null ? 0 : DeducteeName.GetHashCode();
-            int hashQuarter = PAN == null ? 0 : PAN.GetHashCode();
-            int hashCustomerRef = ReferenceNo == null ? 0 : ReferenceNo.GetHashCode();
-            int hashCompanyNameReportID = DeducteeID.GetHashCode();
+            int hashBranchCode = BranchCode == null ? 0 : BranchCode.GetHashCode();
+            int hashDeducteeName = DeducteeName == null ? 0 : DeducteeName.GetHashCode();
+            int hashPAN = PAN == null ? 0 : PAN.GetHashCode();
+            int hashReferenceNo = ReferenceNo == null ? 0 : ReferenceNo.GetHashCode();
+            int hashDeducteeID = DeducteeID.GetHashCode();
 
             // XOR does not depend on order, so swapping values between fields leaves the hash
             // unchanged.
-            return hashFileCode
-                 ^ hashPaymentYear
-                 ^ hashQuarter
-                 ^ hashCustomerRef
-                 ^ hashCompanyNameReportID;
+            return hashBranchCode
+                 ^ hashDeducteeName
+                 ^ hashPAN
+                 ^ hashReferenceNo
+                 ^ hashDeducteeID;
         }
     }
     /// <summary>
