@@ -11,7 +11,6 @@ namespace SampleForBulkImport
         [STAThread]
         static void Main(string[]Args)
         {
-            string[] arguments = Environment.GetCommandLineArgs();
             // Both calls must come before any window is created.
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
