@@ -125,7 +125,7 @@ namespace SampleForBulkImport
                         // length check, so a line with control characters keeps its length.
                         currentrow = Regex.Replace(currentrow, @"[^\u0020-\u007E]", " ");
                         hasError = false;
-                        // The error list is written out every 100 entries, and again at line 334
+                        // The error list is written out every 100 entries, and again further below
                         // every 50, so the list held in memory stays small on large files.
                         // GenerateXMLFile is given each chunk separately.
                         if (elst.Count % 100 == 0 && elst.Count > 0)
@@ -167,7 +167,7 @@ namespace SampleForBulkImport
                             }
                             else
                             {
-                                // This runs after the replacement at line 112, so any character
+                                // This runs after the replacement at the top of the loop, so any character
                                 // the check below finds is one the earlier replacement did not
                                 // catch.
                                 currentrow = currentrow.Replace('ú', ' ');
@@ -388,8 +388,8 @@ namespace SampleForBulkImport
                                         {
                                             // branchID is always the last µ-separated value.
                                             // Before it come the state ID, PAN, the 1/2 flag and
-                                            // the pincode, appended in that order at lines
-                                            // 190–230. This order defines the tail of each stored
+                                            // the pincode, appended in that order above. This
+                                            // order defines the tail of each stored
                                             // record.
                                             records[arrayStartIndex] = currentrow + "µ" + branchID;
                                             arrayStartIndex++;
@@ -407,7 +407,7 @@ namespace SampleForBulkImport
                                             elst = null;
                                             elst = new List<ErrorList>();
                                         }
-                                        // _errorMsg is set at lines 137, 149 and 173 (length,
+                                        // _errorMsg is set by the checks above (length,
                                         // character and branch errors) and is only cleared inside
                                         // this block. So once any line fails one of those checks,
                                         // neither the batch import here nor the final import after
@@ -514,7 +514,7 @@ namespace SampleForBulkImport
                     }
 
                 }
-                // Errmsg is set when errors were flushed at line 336 or 379, so this marks the run
+                // Errmsg is set when errors were flushed every 50 or after the loop, so this marks the run
                 // as having invalid data even if _errorMsg was empty.
                 if (Errmsg != string.Empty)
                     _errorMsg = "Invalid data found..";
