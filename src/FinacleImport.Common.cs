@@ -131,10 +131,10 @@ namespace SampleForBulkImport
                 ID_PK_Element.AppendChild(ID_PK_Element_ID);
                 xmldoc.DocumentElement.AppendChild(ID_PK_Element);
 
-                XmlElement orderDate_Element = xmldoc.CreateElement("RowNo");
-                XmlText orderDate_Info = xmldoc.CreateTextNode(item.RowNo.ToString());
-                orderDate_Element.AppendChild(orderDate_Info);
-                ID_PK_Element.AppendChild(orderDate_Element);
+                XmlElement rowNo_Element = xmldoc.CreateElement("RowNo");
+                XmlText rowNo_Info = xmldoc.CreateTextNode(item.RowNo.ToString());
+                rowNo_Element.AppendChild(rowNo_Info);
+                ID_PK_Element.AppendChild(rowNo_Element);
                 xmldoc.DocumentElement.AppendChild(ID_PK_Element);
 
                 XmlElement code_Element = xmldoc.CreateElement("BranchCode");
@@ -188,16 +188,16 @@ namespace SampleForBulkImport
                 ID_PK_Element.AppendChild(ID_PK_Element_ID);
                 xmldoc.DocumentElement.AppendChild(ID_PK_Element);
 
-                XmlElement order_Element = xmldoc.CreateElement("ErrorID");
-                XmlText order_Info = xmldoc.CreateTextNode(item.ErrorID.ToString());
-                order_Element.AppendChild(order_Info);
-                ID_PK_Element.AppendChild(order_Element);
+                XmlElement errorID_Element = xmldoc.CreateElement("ErrorID");
+                XmlText errorID_Info = xmldoc.CreateTextNode(item.ErrorID.ToString());
+                errorID_Element.AppendChild(errorID_Info);
+                ID_PK_Element.AppendChild(errorID_Element);
                 xmldoc.DocumentElement.AppendChild(ID_PK_Element);
 
-                XmlElement orderDate_Element = xmldoc.CreateElement("RowNo");
-                XmlText orderDate_Info = xmldoc.CreateTextNode(item.RowNo.ToString());
-                orderDate_Element.AppendChild(orderDate_Info);
-                ID_PK_Element.AppendChild(orderDate_Element);
+                XmlElement rowNo_Element = xmldoc.CreateElement("RowNo");
+                XmlText rowNo_Info = xmldoc.CreateTextNode(item.RowNo.ToString());
+                rowNo_Element.AppendChild(rowNo_Info);
+                ID_PK_Element.AppendChild(rowNo_Element);
                 xmldoc.DocumentElement.AppendChild(ID_PK_Element);
 
                 XmlElement colName_Element = xmldoc.CreateElement("ColName");
