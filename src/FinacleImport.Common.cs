@@ -106,8 +106,7 @@ namespace SampleForBulkImport
             // Leaves external resources unresolved while loading the error file.
             xmldoc.XmlResolver = null;
 
-            string pathOnly = filePath;
-            string xmlFileName = pathOnly;
+            string xmlFileName = filePath;
             XmlTextWriter textWriter;
             if (File.Exists(xmlFileName) == false)
             {
@@ -163,8 +162,7 @@ namespace SampleForBulkImport
             XmlDocument xmldoc = new XmlDocument();
             xmldoc.XmlResolver = null;
 
-            string pathOnly = filePath;
-            string xmlFileName = pathOnly;
+            string xmlFileName = filePath;
 
             XmlTextWriter textWriter;
             if (File.Exists(xmlFileName) == false)
