@@ -238,16 +238,16 @@ namespace SampleForBulkImport
                                             InputMedia = 0
                                         }).ToList();
 
-                    DataTable farre = GetTableFromList(allDeductees.ToList());
-                    if (farre.Rows.Count > 0)
+                    DataTable nonEmployees = GetTableFromList(allDeductees.ToList());
+                    if (nonEmployees.Rows.Count > 0)
                     {
                         new DB().AlterDataBaseLog(true);
-                        if (new DB().BulkInsert(farre, "NONEMPLOYEE"))
+                        if (new DB().BulkInsert(nonEmployees, "NONEMPLOYEE"))
                             result = true;
                         else
                             result = false;
 
-                        spanReference = 0; sPanBranchCode = 0; farre = null;
+                        spanReference = 0; sPanBranchCode = 0; nonEmployees = null;
                     }
                 }
 
