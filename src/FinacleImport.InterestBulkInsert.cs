@@ -39,7 +39,6 @@ namespace SampleForBulkImport
                                     : tax.SectionId == 24 ? "194IB"
                                 : tax.SectionName, FormType = (int)tax.FormType }).ToList();
            
-            string Err = string.Empty;
             try
             {
                 List<Branch> NoSalBranches = new List<Branch>();
