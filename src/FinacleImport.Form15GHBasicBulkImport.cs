@@ -324,8 +324,7 @@ namespace SampleForBulkImport
                 if (!new DB().BulkInsert(GetTableFromList(lstnonEmployee), "NONEMPLOYEE"))
                     success = false;
             }
-            // quarter must parse as an integer, or Convert throws.
-            int QuarterValue = Convert.ToInt32(quarter);
+            int QuarterValue = quarter;
             IEnumerable<Branch> referenceNoList = BasicDetailList.Select(list => new Branch
             {
                 ReferenceNo = list.CustomerID.ToUpper()

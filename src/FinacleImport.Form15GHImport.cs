@@ -692,9 +692,9 @@ namespace SampleForBulkImport
                                     }
                                     else
                                     {
-                                        if (ValidateStateCode(Convert.ToInt32(StateCode)))
+                                        if (ValidateStateCode(StateCode))
                                         {
-                                            objForm15HBasic.StateCode = Convert.ToInt32(StateCode);
+                                            objForm15HBasic.StateCode = StateCode;
                                         }
                                         else
                                         {

@@ -45,7 +45,7 @@ namespace SampleForBulkImport
                               select new Branch
                               {
                                   BranchCode = db.Field<string>("BRANCHCODE").Trim().ToUpper(),
-                                  DeducteeID = (Int32)db.Field<int>("DEDUCTEEID"),
+                                  DeducteeID = db.Field<int>("DEDUCTEEID"),
                                   ReferenceNo = db.Field<string>("REFERENCENO").Trim().ToUpper()
                               }).Distinct().ToList();
 
@@ -69,9 +69,7 @@ namespace SampleForBulkImport
             if (!string.IsNullOrEmpty(DeducteeID))
                 sections = sections.Substring(0, (sections.Length - 1));
 
-            int quarter1 = quarter;
-
-            DataTable dtDetail = new DB().GetDetailIDBasedonDeducteeID(DeducteeID, quarter1, rdbF15G.Checked ? 1 : 2);
+            DataTable dtDetail = new DB().GetDetailIDBasedonDeducteeID(DeducteeID, quarter, rdbF15G.Checked ? 1 : 2);
 
             DataTable dtSection = new DB().GetSectionIDBasedonSectionName(sections);
 
