@@ -63,15 +63,15 @@ namespace SampleForBulkImport
 
             // Database values are trimmed and upper-cased so they compare equal to the upper-cased
             // CustomerID values. BranchCode from the input is not upper-cased here.
-            var dtDeducteeIds = dtDeducteeids.AsEnumerable().Select(db => new Branch
+            var lstExistingDeductees = dtDeducteeids.AsEnumerable().Select(db => new Branch
             {
                 BranchCode = db.Field<string>("BRANCHCODE").Trim().ToUpper(),
                 ReferenceNo = db.Field<string>("REFERENCENO").Trim().ToUpper()
             }).ToList();
             // Except and Intersect match through Branch's own equality. Whatever is not already in
             // the database is treated as new, and whatever is found is treated as existing.
-            IEnumerable<Branch> lstNotUpdatedreferencenos = BranchReferenceList.Except(dtDeducteeIds);
-            IEnumerable<Branch> lstUpdatedreferencenos = BranchReferenceList.Intersect(dtDeducteeIds);
+            IEnumerable<Branch> lstNotUpdatedreferencenos = BranchReferenceList.Except(lstExistingDeductees);
+            IEnumerable<Branch> lstUpdatedreferencenos = BranchReferenceList.Intersect(lstExistingDeductees);
             string existingreferenceno = string.Empty;
             DataTable dtPanRef = new DB().GetNonEmployeeMaxPanReference();
             if (lstUpdatedreferencenos.Count() > 0)
@@ -81,13 +81,13 @@ namespace SampleForBulkImport
                     BranchCode = l.BranchCode,
                     ReferenceNo = l.ReferenceNo,
                 }).ToList();
-                int result = 0;
+                int updatecount = 0;
                 // SlNo is a running counter that is bumped inside the projection. ToList runs it
                 // once here, in input order, so the numbers stay fixed. Enumerating the query
                 // again would renumber the rows.
                 var lstMaxIdentities = BasicDetailList.Select(l => new
                 {
-                    SlNo = ++result,
+                    SlNo = ++updatecount,
                     ReferenceNo = l.CustomerID,
                     BranchId = l.BranchID,
                     BranchCode = l.BranchCode,
@@ -153,9 +153,9 @@ namespace SampleForBulkImport
                 dedformid = 0;
                 bsrcode = "";
 
-                foreach (var stateid in Updatedeductees)
+                foreach (var deductee in Updatedeductees)
                 {
-                    existingreferenceno = existingreferenceno + stateid.ReferenceNo + ',';
+                    existingreferenceno = existingreferenceno + deductee.ReferenceNo + ',';
                 }
                 if (!string.IsNullOrEmpty(existingreferenceno))
                 {
@@ -163,17 +163,17 @@ namespace SampleForBulkImport
                     existingreferenceno = existingreferenceno.Substring(0, existingreferenceno.Length - 1);
                 }
                 DataTable dtexistingDeductee = new DB().GetExistingDeductees(paraBranchcode.EndsWith(",") ? paraBranchcode.Remove(paraBranchcode.Length - 1) : paraBranchcode, existingreferenceno);
-                DataTable dtexistingDeducteeCount = ToNullDataTable(Updatedeductees);
+                DataTable dtUpdatedDeductees = ToNullDataTable(Updatedeductees);
                 // The update only runs while every earlier step has succeeded.
                 if (success)
                 {
-                    success = new DB().UpdateExistingDeductees(dtexistingDeducteeCount,dtexistingDeductee);
+                    success = new DB().UpdateExistingDeductees(dtUpdatedDeductees,dtexistingDeductee);
                 }
                 // This is cleared so that the reference list built further down starts empty.
                 existingreferenceno = string.Empty;
                 lstUpdatedreferencenos = null;
             }
-            dtDeducteeIds = null;
+            lstExistingDeductees = null;
             var lstBranchCodeAndRefrencanceNo = lstNotUpdatedreferencenos.Select(l => new
             {
                 BranchCode = l.BranchCode,
@@ -239,7 +239,7 @@ namespace SampleForBulkImport
                                  }).ToList();
             duplicatededucteedetail = null;
             // lstNotUpdatedreferencenos is a deferred query. Each join that uses it runs the
-            // Except again against dtDeducteeIds as it stood when the query was built.
+            // Except again against lstExistingDeductees as it stood when the query was built.
             var lstbulkDeductees = (from distinct in bulkDeductees
                                     join lstnotup in lstNotUpdatedreferencenos on new { ReferenceNo = distinct.ReferenceNo.ToString(), distinct.BranchCode } equals new { ReferenceNo = lstnotup.ReferenceNo.ToString(), lstnotup.BranchCode }
                                     join PanRef in dtPanRef.AsEnumerable() on new { lstnotup.BranchCode } equals new { BranchCode = PanRef.Field<string>("BRANCHCODE") }

@@ -56,14 +56,14 @@ namespace SampleForBulkImport
             hasValidSection = false;
 
             //Validation 
-            int selectedFinYearDiff = Convert.ToInt32(selectedFinYear.ToString().Substring(0, 4));
+            int selectedFinYearStart = Convert.ToInt32(selectedFinYear.ToString().Substring(0, 4));
 
             if (Section == "192A" || Section == "193" || Section == "194" || Section == "194A" || Section == "194DA" || Section == "194EE" || Section == "194I")
             {
                 hasValidSection = true;
                 return Section;
             }
-            else if (selectedFinYearDiff > 2016)
+            else if (selectedFinYearStart > 2016)
             {
                 if (Section == "194D")
                 {

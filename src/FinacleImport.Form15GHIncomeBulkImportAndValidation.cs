@@ -21,7 +21,7 @@ namespace SampleForBulkImport
             // Each customer's branch codes and upper-cased IDs are collected once and joined with
             // commas for a single lookup; a trailing comma is removed before the call.
             var objBranch = IncomeDetailList.Select(line => new { line.BranchCode }).Distinct().ToList();
-            var objTAN = IncomeDetailList.Select(line => new { ReferenceNo = line.CustomerID.ToUpper() }).Distinct().ToList();
+            var objReferenceNo = IncomeDetailList.Select(line => new { ReferenceNo = line.CustomerID.ToUpper() }).Distinct().ToList();
 
             string BranchCodes = "";
             foreach (var l in objBranch)
@@ -30,7 +30,7 @@ namespace SampleForBulkImport
             }
 
             string ReferenceNos = "";
-            foreach (var l in objTAN)
+            foreach (var l in objReferenceNo)
             {
                 ReferenceNos += l.ReferenceNo + ",";
             }
