@@ -433,7 +433,7 @@ namespace SampleForBulkImport
             int cnt = Convert.ToInt32(selectedFinYear.ToString().Substring(0, 4)) + 1;
             int[] dtTmp2 = new int[3];
             string[] numArray1 = null;
-            int integer1 = 0;
+            int partCount = 0;
             DOBValue = hasDOBValue.Trim();
 
             // An empty or blank date returns the input unchanged with hasValidDOB still false, so
@@ -464,12 +464,12 @@ namespace SampleForBulkImport
                 {
                     // dtTmp2 has exactly three slots, so a fourth part, like a non-numeric one, is
                     // reported here.
-                    if (numArray1[index].Trim() == "" || integer1 == dtTmp2.Length || !int.TryParse(numArray1[index].Trim(), out _))
+                    if (numArray1[index].Trim() == "" || partCount == dtTmp2.Length || !int.TryParse(numArray1[index].Trim(), out _))
                     {
                         hasDOBValue = "Date should be in dd-MM-yyyy";
                         return hasDOBValue;
                     }
-                    dtTmp2[integer1++] = Convert.ToInt32(numArray1[index].Trim());
+                    dtTmp2[partCount++] = Convert.ToInt32(numArray1[index].Trim());
                 }
                 // dtTmp2 is allocated with length 3, so this check never fires; a date with only
                 // two parts leaves the third slot at zero and is caught by the zero check below.
@@ -599,7 +599,7 @@ namespace SampleForBulkImport
             int cnt = Convert.ToInt32(selectedFinYear.ToString().Substring(0, 4));
             int[] finYear = new int[2];
             string[] numArray = null;
-            int integer = 0;
+            int partCount = 0;
             FinYear = hasFinYear.Trim();
 
             if (FinYear.Length > 0)
@@ -625,12 +625,12 @@ namespace SampleForBulkImport
                 for (int index = 0; index < numArray.Length; ++index)
                 {
                     // finYear has two slots, so a third part, like a non-numeric one, is reported.
-                    if (numArray[index].Trim() == "" || integer == finYear.Length || !int.TryParse(numArray[index].Trim(), out _))
+                    if (numArray[index].Trim() == "" || partCount == finYear.Length || !int.TryParse(numArray[index].Trim(), out _))
                     {
                         hasFinYear = "Date should be in yyyy-yy";
                         return hasFinYear;
                     }
-                    finYear[integer++] = Convert.ToInt32(numArray[index].Trim());
+                    finYear[partCount++] = Convert.ToInt32(numArray[index].Trim());
                 }
                 if (finYear.Length != 2)
                 {
@@ -697,7 +697,7 @@ namespace SampleForBulkImport
             }
             int[] dtFormat = new int[3];
             string[] numArray1 = null;
-            int integer1 = 0;
+            int partCount = 0;
             dateFormat = DateFormat.Trim();
 
             if (dateFormat.Length > 0)
@@ -722,12 +722,12 @@ namespace SampleForBulkImport
 
                 for (int index = 0; index < numArray1.Length; ++index)
                 {
-                    if (numArray1[index].Trim() == "" || integer1 == dtFormat.Length || !int.TryParse(numArray1[index].Trim(), out _))
+                    if (numArray1[index].Trim() == "" || partCount == dtFormat.Length || !int.TryParse(numArray1[index].Trim(), out _))
                     {
                         DateFormat = "Date should be in dd-MM-yyyy";
                         return DateFormat;
                     }
-                    dtFormat[integer1++] = Convert.ToInt32(numArray1[index].Trim());
+                    dtFormat[partCount++] = Convert.ToInt32(numArray1[index].Trim());
                 }
 
                 if (dtFormat.Length != 3)
