@@ -451,7 +451,7 @@ namespace SampleForBulkImport
                             {
                                 // Senior citizen values map N = 0, SC = 1 and VSC = 2.
                                 if (value.Trim().ToUpper() == "N" || value.Trim().ToUpper() == "SC" || value.Trim().ToUpper() == "VSC")
-                                    inc.SeniorCitizen = (int)(value.Trim().ToUpper() == "SC" ? (SeniorCitizen)1 : value.Trim().ToUpper() == "VSC" ? (SeniorCitizen)2 : (SeniorCitizen)0);
+                                    inc.SeniorCitizen = (int)(value.Trim().ToUpper() == "SC" ? SeniorCitizen.SC : value.Trim().ToUpper() == "VSC" ? SeniorCitizen.VSC : SeniorCitizen.N);
                                 else
                                 {
                                     HasError = true;
@@ -901,7 +901,7 @@ namespace SampleForBulkImport
                             // PAN) get non-deduction reason 3.
                             if (!isExistingPan && inc.TaxDeducted > 0)
                             {
-                                inc.NonDedReason = (int)(TDSNonDeductionReasons)3;
+                                inc.NonDedReason = (int)TDSNonDeductionReasons.NoPAN;
                             }
                             // Every row is added, including rows with errors. Nothing is saved
                             // while HasError is set.
