@@ -46,8 +46,8 @@ namespace SampleForBulkImport
             List<ErrorList> WarningList = new List<ErrorList>();
 
             // Only sections of FormType.Form24 count as valid values for the Section field.
-            List<TaxSections> xsx = new DB().GetTaxSections();
-            xsx = xsx.Where(item => item.FormType == FormType.Form24).ToList<TaxSections>();
+            List<TaxSections> taxSections = new DB().GetTaxSections();
+            taxSections = taxSections.Where(item => item.FormType == FormType.Form24).ToList<TaxSections>();
             DirectoryInfo dr = Directory.GetParent(Directory.GetParent(Application.StartupPath).FullName);
             // Holds master PAN per "branch-refno" key. It is compared with the file's PAN to raise
             // mismatch warnings, not errors.
@@ -208,13 +208,13 @@ namespace SampleForBulkImport
                             {
                                 // Matches the trimmed text against FlatValue. If nothing matches,
                                 // Find returns null and IndexOf gives -1.
-                                index = xsx.IndexOf(xsx.Find(item => item.FlatValue == value.Trim()));
+                                index = taxSections.IndexOf(taxSections.Find(item => item.FlatValue == value.Trim()));
                                 if (index == -1)
                                 {
                                     HasError = true;
                                     ErrorList.Add(CreateError(count, "Specify valid Section", (index1 + 1).ToString()));
                                 }
-                                else inc.SectionID = xsx[index].SectionId;
+                                else inc.SectionID = taxSections[index].SectionId;
                             }
                             else
                             {
@@ -298,9 +298,9 @@ namespace SampleForBulkImport
                                     {
                                         // An exact "branch-refno-PAN" match means the master
                                         // already links this PAN to this reference number.
-                                        var exhi = ExistingPans.Where(q => q.Key == branchCode + "-" + inc.ReferenceNo + "-" + value).Select(q => q.Value).ToArray();
+                                        var masterMatches = ExistingPans.Where(q => q.Key == branchCode + "-" + inc.ReferenceNo + "-" + value).Select(q => q.Value).ToArray();
                                         #region DB
-                                        if (exhi.Count() == 0)
+                                        if (masterMatches.Count() == 0)
                                         {
                                             // The PAN belongs to other reference numbers in the
                                             // same branch. One error is logged per conflicting
@@ -334,8 +334,8 @@ namespace SampleForBulkImport
                                         // Repeats the same conflict check against rows read
                                         // earlier in this file. A new pairing is recorded only
                                         // when it causes no conflict.
-                                        var exhi3 = ExistingPansExcel.Where(q => q.Key == branchCode + "-" + inc.ReferenceNo + "-" + value).Select(q => q.Value).ToArray();
-                                        if (exhi3.Count() == 0)
+                                        var fileMatches = ExistingPansExcel.Where(q => q.Key == branchCode + "-" + inc.ReferenceNo + "-" + value).Select(q => q.Value).ToArray();
+                                        if (fileMatches.Count() == 0)
                                         {
                                             if (ExistingPansExcel.ContainsValue(branchCode + "-" + value))
                                             {
