@@ -311,8 +311,7 @@ namespace SampleForBulkImport
                                                 var childs = ExistingPans.Where(q => q.Value == branchCode + "-" + value);
                                                 foreach (var child in childs)
                                                 {
-                                                    var d = child;
-                                                    var row = d.Key.Split('-');
+                                                    var row = child.Key.Split('-');
                                                     ErrorList.Add(CreateError(count, "Given PAN (" + value + ") is already Specified to " + row[1] + " 'Reference No.' in master. 'Reference No.' given in Import file is " + inc.ReferenceNo + ".", (index1 + 1).ToString()));
                                                 }
                                                 HasError = true;
@@ -342,8 +341,7 @@ namespace SampleForBulkImport
                                                 var childs = ExistingPansExcel.Where(q => q.Value == branchCode + "-" + value);
                                                 foreach (var child in childs)
                                                 {
-                                                    var d = child;
-                                                    var row = d.Key.Split('-');
+                                                    var row = child.Key.Split('-');
                                                     ErrorList.Add(CreateError(count, "Given PAN (" + value + ") is already Specified to " + row[1] + " 'Reference No.' in import file for same branch. 'Reference No.' given in Import file is " + inc.ReferenceNo + ".", (index1 + 1).ToString()));
                                                 }
                                                 HasError = true;
