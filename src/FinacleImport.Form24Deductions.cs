@@ -271,8 +271,6 @@ namespace SampleForBulkImport
                         // quarter only.
                         DataTable depositSno = new Finacle_Import.DB().GetDeductionSnosBranchWise(quarter, BranchCodeList);
 
-                        List<Branch> updtlst = new List<Branch>();
-
                         // Same left-join pattern as the employee serials: each branch gets one
                         // base deduction serial, which defaults to 0.
                         var recordsToBeInserted = (from code in BranchIDList.AsEnumerable()
@@ -403,9 +401,7 @@ namespace SampleForBulkImport
 
                         // The result of the final bulk insert is the method's result, because all
                         // earlier steps have already succeeded by this point.
-                        bool DedVal = new Finacle_Import.DB().BulkInsert(dtNew, "DEDUCTIONDETAIL");
-
-                        return DedVal;
+                        return new Finacle_Import.DB().BulkInsert(dtNew, "DEDUCTIONDETAIL");
                     }
                 }
             }
