@@ -273,7 +273,7 @@ namespace SampleForBulkImport
 
                         // Same left-join pattern as the employee serials: each branch gets one
                         // base deduction serial, which defaults to 0.
-                        var recordsToBeInserted = (from code in BranchIDList.AsEnumerable()
+                        var branchDeductionSnos = (from code in BranchIDList.AsEnumerable()
                                                    join sno in depositSno.AsEnumerable()
                                                    on Convert.ToInt32(code) equals sno.Field<int>("BRANCHID") into temp
                                                    from no in temp.DefaultIfEmpty()
@@ -288,8 +288,8 @@ namespace SampleForBulkImport
 
                         // Uses every input deduction, not just the representative rows, so each
                         // deduction becomes its own detail row.
-                        var dedWithEmployee = from deduction in deductions
-                                              join sno in recordsToBeInserted
+                        var dedWithSerialNo = from deduction in deductions
+                                              join sno in branchDeductionSnos
                                               on deduction.BranchID equals sno.BranchID
                                               select new
                                               {
@@ -299,7 +299,7 @@ namespace SampleForBulkImport
 
                         // Inner join to the deductee table. A deduction whose deductee cannot be
                         // found by the year's key is dropped without any notice.
-                        var ded1 = (from ded in dedWithEmployee
+                        var rows = (from ded in dedWithSerialNo
                                     join emp in dtEmp.AsEnumerable()
                                     on new
                                     {
@@ -397,7 +397,7 @@ namespace SampleForBulkImport
                         // The rows include nullable fields that are always null, such as the ones
                         // filled from GetNullableInt(null). ToNullDataTable is used for these
                         // instead of GetTableFromList.
-                        DataTable dtNew = ToNullDataTable(ded1);
+                        DataTable dtNew = ToNullDataTable(rows);
 
                         // The result of the final bulk insert is the method's result, because all
                         // earlier steps have already succeeded by this point.
