@@ -19,8 +19,8 @@ namespace SampleForBulkImport
         public bool ImportForm24Deductions(List<DeductionDetail> deductions)
         {
             List<string> BranchIDList = deductions.Select(item => item.BranchID.ToString()).Distinct().ToList();
-            string BranchCodeList = string.Join(",", BranchIDList.ToArray());
-            DataTable empMaxPanReferenceTable = new Finacle_Import.DB().GetEmployeeMaxPanReference(BranchCodeList);
+            string BranchIDs = string.Join(",", BranchIDList.ToArray());
+            DataTable empMaxPanReferenceTable = new Finacle_Import.DB().GetEmployeeMaxPanReference(BranchIDs);
             var allDeductionsDetails = (from ded in deductions
                                         select new { ded.DeducteeID, ded.RowNo, ded.BranchID, ded.DeducteeName, ded.PAN, ded.Address1, ded.Address2, ded.Address3, ded.Address4, ded.City, ded.StateID, ded.Pincode, ded.ReferenceNo, ded.EmpFromDate, ded.EmpToDate, ded.Gender, ded.SeniorCitizen }).ToList();
             List<Import1> allDistinctDeductions = null;
@@ -42,7 +42,7 @@ namespace SampleForBulkImport
                                          group c by new { c.BranchID, c.ReferenceNo } into g
                                          select new Import1() { ReferenceNo = g.Key.ReferenceNo, BranchID = g.Key.BranchID, RowNo = g.Max(xc => xc.RowNo) }).ToList();
             }
-            DataTable dtEmp = new Finacle_Import.DB().GetAllEmployeeDetail(true, BranchCodeList);
+            DataTable dtEmp = new Finacle_Import.DB().GetAllEmployeeDetail(true, BranchIDs);
 
             // Narrows the input to the representative rows. This relies on RowNo being unique
             // across the whole list. If it isn't, one deductee can come through more than once.
@@ -131,7 +131,7 @@ namespace SampleForBulkImport
 
             // Existing deductees are updated before anything is inserted. If this update fails, no
             // new deductee, employee or deduction row is written.
-            bool val = new Finacle_Import.DB().UpdateExistingEmployeeDetails(updateExistanceEmployeeTable, BranchCodeList);
+            bool val = new Finacle_Import.DB().UpdateExistingEmployeeDetails(updateExistanceEmployeeTable, BranchIDs);
 
             if (val)
             {
@@ -188,9 +188,9 @@ namespace SampleForBulkImport
 
                     // Insert SNo in Employee Table Update
 
-                    dtEmp = new Finacle_Import.DB().GetAllEmployeeDetail(false, BranchCodeList);
+                    dtEmp = new Finacle_Import.DB().GetAllEmployeeDetail(false, BranchIDs);
 
-                    DataTable empSNoTable = new Finacle_Import.DB().GetAllEmployeeSnos(BranchCodeList);
+                    DataTable empSNoTable = new Finacle_Import.DB().GetAllEmployeeSnos(BranchIDs);
 
                     // Gives each branch in the input its starting employee serial number. A branch
                     // with no row in the serial table starts at 0. Because of the left join, every
@@ -265,11 +265,11 @@ namespace SampleForBulkImport
                     {
                         // Reloaded again, with the same flag as the first load, so that deductees
                         // inserted in this run are included when the deduction rows are matched.
-                        dtEmp = new Finacle_Import.DB().GetAllEmployeeDetail(true, BranchCodeList);
+                        dtEmp = new Finacle_Import.DB().GetAllEmployeeDetail(true, BranchIDs);
 
                         // Deduction serial numbers are looked up per branch for the current
                         // quarter only.
-                        DataTable depositSno = new Finacle_Import.DB().GetDeductionSnosBranchWise(quarter, BranchCodeList);
+                        DataTable depositSno = new Finacle_Import.DB().GetDeductionSnosBranchWise(quarter, BranchIDs);
 
                         // Same left-join pattern as the employee serials: each branch gets one
                         // base deduction serial, which defaults to 0.
