@@ -868,8 +868,8 @@ namespace SampleForBulkImport
                             #region Deduction Date
                             if (!inc.NonDeductionEntry)
                             {
-                                // Reads the same field as the IT amount. index1 is not advanced
-                                // after that block.
+                                // Reads the field after the IT amount, the last of the 23, which
+                                // holds the date the tax was deducted.
                                 value = DataValue[index1].Trim();
                                 if (value.Length > 0)
                                 {
