@@ -79,12 +79,12 @@ namespace SampleForBulkImport
                     }
 
                     // 127 fields means exactly 126 carets in a row.
-                    int flag = 127;
+                    int expectedFieldCount = 127;
                     sdColNo = 65;
 
-                    if (flag != values.Length)
+                    if (expectedFieldCount != values.Length)
                     {
-                        errorList.Add(CreateErrorSalaryDetail((i + 1), "NA", "Invalid no. of parameters present in Row No." + (i + 1) + ". Excepted parameters(excluding ^) are " + flag.ToString() + ". No. of parameters present: " + values.Length));
+                        errorList.Add(CreateErrorSalaryDetail((i + 1), "NA", "Invalid no. of parameters present in Row No." + (i + 1) + ". Excepted parameters(excluding ^) are " + expectedFieldCount.ToString() + ". No. of parameters present: " + values.Length));
                         hasValidStruct = false;
                     }
 
