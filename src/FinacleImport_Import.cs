@@ -108,8 +108,7 @@ namespace SampleForBulkImport
         }
         private ErrorList CreateErrorSalaryDetail(int rowNo, string columnNo, string description)
         {
-            var errorRow = new ErrorList { RowNo = rowNo, Column_No = columnNo, Description = description };
-            return errorRow;
+            return new ErrorList { RowNo = rowNo, Column_No = columnNo, Description = description };
         }
         /// <summary>
         /// Writes at most 100000 errors to the report. It always returns false.
@@ -138,9 +137,8 @@ namespace SampleForBulkImport
             GenerateErrorFileSalaryDetail(errorsetcopy, this.errorPath);
             return false;
         }
-        private void GenerateErrorFileSalaryDetail(DataSet errorset, string filepath)
+        private void GenerateErrorFileSalaryDetail(DataSet errorset, string path)
         {
-            string path = filepath;
             // DataSetName sets the root element name of the XML file.
             errorset.DataSetName = "DocumentElement";
             errorset.WriteXml(path + "\\ErrorsSalaryDetail.xml");
