@@ -28,7 +28,7 @@ namespace SampleForBulkImport
                               select new { line.employee.BranchID, ReferenceNo = line.employee.EmployeeRefNo.ToUpper() }).Distinct().ToList();
                 // The entries here are upper-cased reference numbers, not PANs. The comma list
                 // built from them is what every later lookup passes as its second argument.
-                var pan = (from line in SalaryDetailList
+                var refNo = (from line in SalaryDetailList
                            select new { ReferenceNo = line.employee.EmployeeRefNo.ToUpper() }).Distinct().ToList();
                 // These are the distinct upper-cased PANs. They are used only for the PAN-based
                 // lookup of existing deductees.
@@ -41,17 +41,17 @@ namespace SampleForBulkImport
                     branchIds += itm.BranchID + ",";
                 }
 
-                string Pans = "";
-                foreach (var itm in pan)
+                string refNos = "";
+                foreach (var itm in refNo)
                 {
-                    Pans += itm.ReferenceNo + ",";
+                    refNos += itm.ReferenceNo + ",";
                 }
 
                 // Old salary rows for these branches and reference numbers are removed before
                 // anything is inserted, so a repeated import replaces them instead of adding a
                 // second set. The trailing comma is stripped before the lists are passed, so
                 // "12,15," becomes "12,15".
-                breaks = (!new Finacle_Import.DB().DeleteExistingSalaryDetails((branchIds.EndsWith(",") ? branchIds.Remove(branchIds.Length - 1) : branchIds), (Pans.EndsWith(",") ? Pans.Remove(Pans.Length - 1) : Pans)));
+                breaks = (!new Finacle_Import.DB().DeleteExistingSalaryDetails((branchIds.EndsWith(",") ? branchIds.Remove(branchIds.Length - 1) : branchIds), (refNos.EndsWith(",") ? refNos.Remove(refNos.Length - 1) : refNos)));
                 if (breaks)
                     return breaks;
 
@@ -122,7 +122,7 @@ namespace SampleForBulkImport
 
                 // This is the second pass, keyed by reference number. It is read after the PAN
                 // update so that update is visible.
-                DataTable DetailsEmployee = new Finacle_Import.DB().GetEmployeesDetail((branchIds.EndsWith(",") ? branchIds.Remove(branchIds.Length - 1) : branchIds), (Pans.EndsWith(",") ? Pans.Remove(Pans.Length - 1) : Pans), true);
+                DataTable DetailsEmployee = new Finacle_Import.DB().GetEmployeesDetail((branchIds.EndsWith(",") ? branchIds.Remove(branchIds.Length - 1) : branchIds), (refNos.EndsWith(",") ? refNos.Remove(refNos.Length - 1) : refNos), true);
                 var branchi = (from list in SalaryDetailList
                                select new Branch { BranchID = list.employee.BranchID, ReferenceNo = list.employee.EmployeeRefNo.ToUpper() }).Distinct().ToList();
                 var branchEmp = (from db in DetailsEmployee.AsEnumerable()
@@ -237,7 +237,7 @@ namespace SampleForBulkImport
 
                 // Deductees are read again after the insert so that new rows now carry their
                 // database DEDUCTEEID. The EMPLOYEE and SALARYDETAIL rows below depend on it.
-                var DeducteeDetails = new Finacle_Import.DB().GetEmployeesDetail((branchIds.EndsWith(",") ? branchIds.Remove(branchIds.Length - 1) : branchIds), (Pans.EndsWith(",") ? Pans.Remove(Pans.Length - 1) : Pans), false);
+                var DeducteeDetails = new Finacle_Import.DB().GetEmployeesDetail((branchIds.EndsWith(",") ? branchIds.Remove(branchIds.Length - 1) : branchIds), (refNos.EndsWith(",") ? refNos.Remove(refNos.Length - 1) : refNos), false);
                 // This holds the serial numbers per branch code. They are used to build the
                 // EMPLOYEEID for new employees.
                 var DetailsOfSrno = new Finacle_Import.DB().SerialNo((branchIds.EndsWith(",") ? branchIds.Remove(branchIds.Length - 1) : branchIds));
@@ -355,7 +355,7 @@ namespace SampleForBulkImport
 
                 // Salary rows are read back after the insert to get their SALARYDETAILID. The
                 // Chapter VI-A, section 16 and section 10 rows link to that ID.
-                var SALARYDETAILSEEDetails = new Finacle_Import.DB().GetSalaryDetails((branchIds.EndsWith(",") ? branchIds.Remove(branchIds.Length - 1) : branchIds), (Pans.EndsWith(",") ? Pans.Remove(Pans.Length - 1) : Pans));
+                var SALARYDETAILSEEDetails = new Finacle_Import.DB().GetSalaryDetails((branchIds.EndsWith(",") ? branchIds.Remove(branchIds.Length - 1) : branchIds), (refNos.EndsWith(",") ? refNos.Remove(refNos.Length - 1) : refNos));
 
                 // This flattens the Chapter VI-A entries of every employee into one list keyed by
                 // reference number and branch, so they can be joined to the salary rows.
@@ -480,7 +480,7 @@ namespace SampleForBulkImport
 
                 // Chapter VI-A rows are read back after their insert to get CHAPTERVIADETAILID.
                 // The 80C breakdown rows link to that ID.
-                DataTable chapterVIADetails = new Finacle_Import.DB().GetchapterVIADetails((branchIds.EndsWith(",") ? branchIds.Remove(branchIds.Length - 1) : branchIds), (Pans.EndsWith(",") ? Pans.Remove(Pans.Length - 1) : Pans));
+                DataTable chapterVIADetails = new Finacle_Import.DB().GetchapterVIADetails((branchIds.EndsWith(",") ? branchIds.Remove(branchIds.Length - 1) : branchIds), (refNos.EndsWith(",") ? refNos.Remove(refNos.Length - 1) : refNos));
 
 
                 List<ImportCVIA80C> listC2 = new List<ImportCVIA80C>();
@@ -527,7 +527,7 @@ namespace SampleForBulkImport
                     return breaks;
                 chapterVIADetails = null;
                 branchIds = "";
-                Pans = "";
+                refNos = "";
                 // Tax amounts are recalculated only after all salary, exemption and deduction rows
                 // are stored, so the calculation sees the complete import.
                 new Finacle_Import.DB().UpdateTDSAmount();
