@@ -123,22 +123,22 @@ namespace SampleForBulkImport
                 // This is the second pass, keyed by reference number. It is read after the PAN
                 // update so that update is visible.
                 DataTable DetailsEmployee = new Finacle_Import.DB().GetEmployeesDetail((branchIds.EndsWith(",") ? branchIds.Remove(branchIds.Length - 1) : branchIds), (refNos.EndsWith(",") ? refNos.Remove(refNos.Length - 1) : refNos), true);
-                var branchi = (from list in SalaryDetailList
+                var importBranch = (from list in SalaryDetailList
                                select new Branch { BranchID = list.employee.BranchID, ReferenceNo = list.employee.EmployeeRefNo.ToUpper() }).Distinct().ToList();
                 var branchEmp = (from db in DetailsEmployee.AsEnumerable()
                                  select new Branch { BranchID = db.Field<int>("BRANCHID"), ReferenceNo = db.Field<string>("REFERENCENO").Trim().ToUpper() }).Distinct().ToList();
 
                 // Pairs missing from the database are new employees to insert. Pairs found in both
                 // are existing employees to update.
-                var common2 = branchi.Except(branchEmp);
-                var common3 = branchi.Intersect(branchEmp);
+                var newEmployees = importBranch.Except(branchEmp);
+                var existingEmployees = importBranch.Intersect(branchEmp);
 
                 var updateString = string.Empty;
 
-                if (common3.Count() > 0)
+                if (existingEmployees.Count() > 0)
                 {
                     var updateRefNo = (from sal in SalaryDetailList
-                                       join refe in common3
+                                       join refe in existingEmployees
                                            on new { ReferenceNo = sal.employee.EmployeeRefNo.ToString(), BranchID = Convert.ToInt32(sal.employee.BranchID) }
                                            equals new { ReferenceNo = refe.ReferenceNo.ToString(), BranchID = refe.BranchID }
                                        select new { sal, refe })
@@ -198,7 +198,7 @@ namespace SampleForBulkImport
                 DetailsEmployee = null;
 
                 var AllDetailsNew = (from j1 in SalaryDetailList
-                                     join j2 in common2 on new { ReferenceNo = j1.employee.EmployeeRefNo.ToString(), BranchID = Convert.ToInt32(j1.employee.BranchID) } equals new { ReferenceNo = j2.ReferenceNo.ToString(), BranchID = j2.BranchID }
+                                     join j2 in newEmployees on new { ReferenceNo = j1.employee.EmployeeRefNo.ToString(), BranchID = Convert.ToInt32(j1.employee.BranchID) } equals new { ReferenceNo = j2.ReferenceNo.ToString(), BranchID = j2.BranchID }
                                      select new
                                      {
                                          // -1 fills the key column. The real DEDUCTEEID is read
@@ -246,7 +246,7 @@ namespace SampleForBulkImport
                 // deductee and to the serial row of their branch code. An employee whose branch
                 // code has no serial row gets no EMPLOYEE row.
                 var EmployeeDetails = (from j1 in SalaryDetailList
-                                       join j2 in common2 on new { ReferenceNo = j1.employee.EmployeeRefNo.ToString(), BranchID = Convert.ToInt32(j1.employee.BranchID) } equals new { ReferenceNo = j2.ReferenceNo.ToString(), BranchID = j2.BranchID }
+                                       join j2 in newEmployees on new { ReferenceNo = j1.employee.EmployeeRefNo.ToString(), BranchID = Convert.ToInt32(j1.employee.BranchID) } equals new { ReferenceNo = j2.ReferenceNo.ToString(), BranchID = j2.BranchID }
                                        select new { j1, j2 })
                                            .Join(DeducteeDetails.AsEnumerable(),
                                                c => new { ReferenceNo = c.j1.employee.EmployeeRefNo.ToString(), BranchID = c.j1.employee.BranchID },
