@@ -932,7 +932,6 @@ namespace SampleForBulkImport
                     salaryDetails.C80CDetails = c80CDetails;
                     double TotalQualifyingAmount80C = 0;
                     double TotalQualifyingAmount80D = 0;
-                    double TotalQualifyingAmount80CCC = 0;
                     double selectedFieldDoubleC;
                     int salarySectionId;
                     string remarks = string.Empty;
@@ -1003,8 +1002,6 @@ namespace SampleForBulkImport
                                     shaveChapterVIA.DeductibleAmount = shaveChapterVIA.GrossAmount;
                                     shaveChapterVIA.QualifyingAmount = shaveChapterVIA.GrossAmount;
 
-
-                                    TotalQualifyingAmount80D = shaveChapterVIA.GrossAmount;
 
                                     c80CDetails.Add(shaveChapterVIA);
                                 }
@@ -1077,13 +1074,13 @@ namespace SampleForBulkImport
 
                                                     if (double.TryParse(remarks, out selectedFieldDoubleC))
                                                     {
-                                                        // TotalQualifyingAmount80CCC is used here as the
-                                                        // running 80D total, not an 80CCC figure. The self
+                                                        // TotalQualifyingAmount80D is the running total of
+                                                        // qualified 80D amounts in this row. The self
                                                         // and parents medical rows both map to "80D", so the
                                                         // second one's gross already includes the amount
                                                         // qualified by the first.
                                                         if (tmpSectionName == "80D")
-                                                            addSection6.GrossAmount = TotalQualifyingAmount80CCC + selectedFieldDoubleC;
+                                                            addSection6.GrossAmount = TotalQualifyingAmount80D + selectedFieldDoubleC;
                                                         else
                                                             addSection6.GrossAmount = selectedFieldDoubleC;
 
@@ -1119,7 +1116,7 @@ namespace SampleForBulkImport
                                                     }
                                                     // Carries this 80D's qualified amount into the next
                                                     // 80D row's gross and cap test.
-                                                    TotalQualifyingAmount80CCC = addSection6.QualifyingAmount;
+                                                    TotalQualifyingAmount80D = addSection6.QualifyingAmount;
                                                 }
                                                 else if (tmpSectionName == "80D" && seniorCitizen.Trim().ToUpper() != "N")
                                                 {
@@ -1135,7 +1132,7 @@ namespace SampleForBulkImport
                                                         addSection6.DeductibleAmount = addSection6.GrossAmount;
                                                         addSection6.QualifyingAmount = addSection6.GrossAmount;
                                                     }
-                                                    TotalQualifyingAmount80CCC = addSection6.QualifyingAmount;
+                                                    TotalQualifyingAmount80D = addSection6.QualifyingAmount;
                                                 }
                                                 else if (tmpSectionName == "80DD" || tmpSectionName == "80TTB")
                                                 {
