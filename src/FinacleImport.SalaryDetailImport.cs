@@ -490,9 +490,9 @@ namespace SampleForBulkImport
                     if (selectedField.Trim().Length > 0)
                     {
                         // Dates are read as en-GB, day before month, so 05/04/2019 is 5 April.
-                        DateTime dt1;
-                        if (DateTime.TryParse(selectedField, ifp, System.Globalization.DateTimeStyles.NoCurrentDateDefault, out dt1))
-                            emp.EmploymentFrom = dt1;
+                        DateTime fromDate;
+                        if (DateTime.TryParse(selectedField, ifp, System.Globalization.DateTimeStyles.NoCurrentDateDefault, out fromDate))
+                            emp.EmploymentFrom = fromDate;
                         else
                         {
                             HasError = true;
@@ -512,15 +512,15 @@ namespace SampleForBulkImport
                     selectedField = emparray[empColNumber];
                     if (selectedField.Trim().Length > 0)
                     {
-                        DateTime dt1;
-                        if (!DateTime.TryParse(selectedField, ifp, System.Globalization.DateTimeStyles.NoCurrentDateDefault, out dt1))
+                        DateTime toDate;
+                        if (!DateTime.TryParse(selectedField, ifp, System.Globalization.DateTimeStyles.NoCurrentDateDefault, out toDate))
                         {
                             HasError = true;
                             errorList.Add(CreateErrorSalaryDetail(lineNo + 1, (empColNumber + 1).ToString(), "Specify valid Employment To Date"));
                         }
-                        else if (ValidateEmploymentToDate(dt1))
+                        else if (ValidateEmploymentToDate(toDate))
                         {
-                            emp.EmploymentTo = dt1;
+                            emp.EmploymentTo = toDate;
                         }
                         else
                         {
