@@ -1541,18 +1541,18 @@ namespace SampleForBulkImport
                     // must therefore reach column 122 or the indexing throws.
                     for (; sectionColNo < 120; sectionColNo += 2, sectionColNo++)
                     {
-                        selectedField = Convert.ToString(emparray[sectionColNo].Trim());
+                        selectedField = emparray[sectionColNo].Trim();
                         if (!double.TryParse(emparray[sectionColNo + 1].Trim() == "" ? "0" : emparray[sectionColNo + 1], out amount))
                         {
                             HasError = true;
                             errorList.Add(CreateErrorSalaryDetail(lineNo + 1, (sectionColNo + 2).ToString(), "Section 10 - Specify Valid Amount"));
                         }
-                        remarks = Convert.ToString(emparray[sectionColNo + 2]).Trim();
+                        remarks = emparray[sectionColNo + 2].Trim();
 
                         // Whatever the remaining terms say, only a non-zero amount lets a triplet
                         // through. Triplets with a zero or blank amount are skipped even if a
                         // section or remarks were given.
-                        if (amount != 0 && (amount != 0 || selectedField.Trim() != "" || remarks.ToString().Trim() != ""))
+                        if (amount != 0 && (amount != 0 || selectedField.Trim() != "" || remarks.Trim() != ""))
                         {
 
                             // An amount with no section name is booked under "10OTHERS".
@@ -1589,7 +1589,7 @@ namespace SampleForBulkImport
                                             errorList.Add(CreateErrorSalaryDetail(lineNo + 1, (sectionColNo + 2).ToString(), "Section 10 - Specify Valid Amount"));
                                         }
                                         else
-                                            addSection10.Amount = Convert.ToDouble(amount);
+                                            addSection10.Amount = amount;
                                     }
                                     else
                                     {
@@ -1634,7 +1634,7 @@ namespace SampleForBulkImport
                                         HasError = true;
                                         errorList.Add(CreateErrorSalaryDetail(lineNo + 1, (sectionColNo + 2).ToString(), "Section 10 - Amount cannot be blank"));
                                     }
-                                    else if (remarks.ToString().Trim() == "" || remarks.ToString().Trim() == string.Empty)
+                                    else if (remarks.Trim() == "" || remarks.Trim() == string.Empty)
                                     {
                                         HasError = true;
                                         errorList.Add(CreateErrorSalaryDetail(lineNo + 1, (sectionColNo + 3).ToString(), "Section 10 - Remarks cannot be blank"));
