@@ -360,9 +360,8 @@ namespace SampleForBulkImport
                 // This flattens the Chapter VI-A entries of every employee into one list keyed by
                 // reference number and branch, so they can be joined to the salary rows.
                 List<ImportChapterVIA> listVia = new List<ImportChapterVIA>();
-                foreach (var itm in SalaryDetailList)
+                foreach (var iExpSal in SalaryDetailList)
                 {
-                    ImportExportSalary iExpSal = itm;
                     foreach (var chpItem in iExpSal.salaryDetails.ChapterVIADetails)
                     {
                         listVia.Add(new ImportChapterVIA()
@@ -403,9 +402,8 @@ namespace SampleForBulkImport
                 // Section 16 entries are flattened and joined the same way. Only amounts above
                 // zero are kept.
                 List<ImportSection16> listFif = new List<ImportSection16>();
-                foreach (var itm in SalaryDetailList)
+                foreach (var iExpSal in SalaryDetailList)
                 {
-                    ImportExportSalary iExpSal = itm;
                     foreach (var chpItem in iExpSal.salaryDetails.Section16Details)
                     {
                         listFif.Add(new ImportSection16()
@@ -438,9 +436,8 @@ namespace SampleForBulkImport
                 // Section 10 entries are flattened and joined the same way, and their remarks are
                 // carried along. Only amounts above zero are kept.
                 List<ImportSection10> listSection = new List<ImportSection10>();
-                foreach (var itm in SalaryDetailList)
+                foreach (var iExpSal in SalaryDetailList)
                 {
-                    ImportExportSalary iExpSal = itm;
                     foreach (var chpItem in iExpSal.salaryDetails.Section10Details)
                     {
                         listSection.Add(new ImportSection10()
@@ -484,9 +481,8 @@ namespace SampleForBulkImport
 
 
                 List<ImportCVIA80C> listC2 = new List<ImportCVIA80C>();
-                foreach (var itm in SalaryDetailList)
+                foreach (var iExpSal in SalaryDetailList)
                 {
-                    ImportExportSalary iExpSal = itm;
                     foreach (var C80CItem in iExpSal.salaryDetails.C80CDetails)
                     {
                         listC2.Add(new ImportCVIA80C()
