@@ -612,8 +612,8 @@ namespace Finacle_Import
                 spAddress3.SourceColumn = "ADDRESS3";
                 System.Data.SqlClient.SqlParameter spAddress4 = updateAdapter.UpdateCommand.Parameters.Add("@ADDRESS4", System.Data.SqlDbType.VarChar);
                 spAddress4.SourceColumn = "ADDRESS4";
-                System.Data.SqlClient.SqlParameter spAddress5 = updateAdapter.UpdateCommand.Parameters.Add("@STATEID", System.Data.SqlDbType.Int);
-                spAddress5.SourceColumn = "STATEID";
+                System.Data.SqlClient.SqlParameter spStateID = updateAdapter.UpdateCommand.Parameters.Add("@STATEID", System.Data.SqlDbType.Int);
+                spStateID.SourceColumn = "STATEID";
                 System.Data.SqlClient.SqlParameter spPincode = updateAdapter.UpdateCommand.Parameters.Add("@PINCODE", System.Data.SqlDbType.VarChar);
                 spPincode.SourceColumn = "PINCODE";
 
