@@ -405,7 +405,7 @@ namespace Finacle_Import
         /// </summary>
         public DataTable GetAllBranchesSnos(string branchCodes)
         {
-            DataTable dtPanReference = new DataTable();
+            DataTable dtSerialNos = new DataTable();
             SqlCommand cmdLocal = new SqlCommand();
             cmdLocal.Connection = con;
             cmdLocal.CommandType = CommandType.StoredProcedure;
@@ -414,15 +414,15 @@ namespace Finacle_Import
             con.Open();
             cmdLocal.CommandTimeout = 900;
             SqlDataAdapter da = new SqlDataAdapter(cmdLocal);
-            da.Fill(dtPanReference);
+            da.Fill(dtSerialNos);
             con.Close();
-            return dtPanReference;
+            return dtSerialNos;
         }
 
 
         public DataTable GetAllSerailNoBasedOnPanAndBranch(string branchCodes, string panString)
         {
-            DataTable dtPanReference = new DataTable();
+            DataTable dtSerialNos = new DataTable();
             SqlCommand cmdLocal = new SqlCommand();
             cmdLocal.Connection = con;
             cmdLocal.CommandType = CommandType.StoredProcedure;
@@ -432,15 +432,15 @@ namespace Finacle_Import
             con.Open();
             cmdLocal.CommandTimeout = 900;
             SqlDataAdapter da = new SqlDataAdapter(cmdLocal);
-            da.Fill(dtPanReference);
+            da.Fill(dtSerialNos);
             con.Close();
-            return dtPanReference;
+            return dtSerialNos;
         }
 
 
         public DataTable GetDeducteeDetail(string branchCodes)
         {
-            DataTable dtPanReference = new DataTable();
+            DataTable dtDeducteeDetail = new DataTable();
             SqlCommand cmdLocal = new SqlCommand();
             cmdLocal.Connection = con;
             cmdLocal.CommandType = CommandType.StoredProcedure;
@@ -449,15 +449,15 @@ namespace Finacle_Import
             con.Open();
             cmdLocal.CommandTimeout = 900;
             SqlDataAdapter da = new SqlDataAdapter(cmdLocal);
-            da.Fill(dtPanReference);
+            da.Fill(dtDeducteeDetail);
             con.Close();
-            return dtPanReference;
+            return dtDeducteeDetail;
         }
 
 
         public DataTable GetDeducteeDetails(string branchCodes)
         {
-            DataTable dtPanReference = new DataTable();
+            DataTable dtDeducteeDetails = new DataTable();
             SqlCommand cmdLocal = new SqlCommand();
             cmdLocal.Connection = con;
             cmdLocal.CommandType = CommandType.StoredProcedure;
@@ -466,14 +466,14 @@ namespace Finacle_Import
             con.Open();
             cmdLocal.CommandTimeout = 900;
             SqlDataAdapter da = new SqlDataAdapter(cmdLocal);
-            da.Fill(dtPanReference);
+            da.Fill(dtDeducteeDetails);
             con.Close();
-            return dtPanReference;
+            return dtDeducteeDetails;
         }
 
         public DataTable GetAllBranchesDeductionSnos(int quarter, string branchCodes, string formID)
         {
-            DataTable dtDeducteeReference = new DataTable();
+            DataTable dtDeductionSnos = new DataTable();
             SqlCommand cmdLocal = new SqlCommand();
             cmdLocal.Connection = con;
             cmdLocal.CommandType = CommandType.StoredProcedure;
@@ -486,15 +486,15 @@ namespace Finacle_Import
             cmdLocal.Parameters.Add("@FORMID", SqlDbType.VarChar).Value = formID;
             cmdLocal.Parameters.Add(new SqlParameter("@BRANCHCODES", branchCodes));
             SqlDataAdapter da = new SqlDataAdapter(cmdLocal);
-            da.Fill(dtDeducteeReference);
+            da.Fill(dtDeductionSnos);
             con.Close();
-            return dtDeducteeReference;
+            return dtDeductionSnos;
         }
 
 
         public DataTable GetDeductionSnosBranchWise(int quarter, string branchIDs)
         {
-            DataTable dtDeducteeReference = new DataTable();
+            DataTable dtDeductionSnos = new DataTable();
             SqlCommand cmdLocal = new SqlCommand();
             cmdLocal.Connection = con;
             cmdLocal.CommandType = CommandType.StoredProcedure;
@@ -505,9 +505,9 @@ namespace Finacle_Import
             // The branch ids go in as one string, not as an int.
             cmdLocal.Parameters.Add(new SqlParameter("@BRANCHID", branchIDs));
             SqlDataAdapter da = new SqlDataAdapter(cmdLocal);
-            da.Fill(dtDeducteeReference);
+            da.Fill(dtDeductionSnos);
             con.Close();
-            return dtDeducteeReference;
+            return dtDeductionSnos;
         }
 
         public bool UpdateDedutceesRefNo(DataTable sourceTable, string branchCodes)
@@ -670,7 +670,7 @@ namespace Finacle_Import
 
         public DataTable GetAllCompanyBranchDetails()
         {
-            DataTable dtPanReference = new DataTable();
+            DataTable dtCompanyBranches = new DataTable();
             SqlCommand cmdLocal = new SqlCommand();
             cmdLocal.Connection = con;
             cmdLocal.CommandType = CommandType.StoredProcedure;
@@ -678,9 +678,9 @@ namespace Finacle_Import
             cmdLocal.CommandTimeout = 900;
             con.Open();
             SqlDataAdapter da = new SqlDataAdapter(cmdLocal);
-            da.Fill(dtPanReference);
+            da.Fill(dtCompanyBranches);
             con.Close();
-            return dtPanReference;
+            return dtCompanyBranches;
         }
 
         public DataTable GetAllEmployeeDetail(bool value, string branchIDs)
@@ -727,7 +727,7 @@ namespace Finacle_Import
         /// </summary>
         public DataTable GetAllEmployeeSnos(string branchIDs)
         {
-            DataTable dtPanReference = new DataTable();
+            DataTable dtSerialNos = new DataTable();
 
             SqlCommand cmdLocal = new SqlCommand();
             cmdLocal.Connection = con;
@@ -737,10 +737,10 @@ namespace Finacle_Import
             con.Open();
             cmdLocal.CommandTimeout = 900;
             SqlDataAdapter da = new SqlDataAdapter(cmdLocal);
-            da.Fill(dtPanReference);
+            da.Fill(dtSerialNos);
             con.Close();
 
-            return dtPanReference;
+            return dtSerialNos;
         }
 
         public List<TaxSections> GetTaxSections()
@@ -1420,7 +1420,7 @@ namespace Finacle_Import
 
         public List<CVIA80C> GetCVIA80C()
         {
-            List<CVIA80C> SalarySectionList = new List<CVIA80C>();
+            List<CVIA80C> CVIA80CList = new List<CVIA80C>();
             DbCommand cmd = new SqlCommand();
             cmd.CommandType = CommandType.StoredProcedure;
             cmd.CommandText = "USP_TDS_GetCVIA80C";
@@ -1428,14 +1428,14 @@ namespace Finacle_Import
             // If no reader is returned, the list stays empty rather than null.
             if (dr != null)
             {
-                SalarySectionList = GetCVIA80CCOllectionFromReader(dr);
+                CVIA80CList = GetCVIA80CCOllectionFromReader(dr);
             }
             if (dr != null)
             {
                 dr.Close();
                 dr.Dispose();
             }
-            return SalarySectionList;
+            return CVIA80CList;
         }
 
         protected virtual List<CVIA80C> GetCVIA80CCOllectionFromReader(DbDataReader reader)
