@@ -930,8 +930,6 @@ namespace Finacle_Import
         /// </summary>
         public static DbDataReader GetDataReader(DbCommand cmd)
         {
-            DbDataReader reader = null;
-
             DbConnection cn = _factory.CreateConnection();
             cn.ConnectionString = connectionString;
             cmd.Connection = cn;
@@ -941,8 +939,7 @@ namespace Finacle_Import
             cmd.CommandTimeout = 180;
             // CloseConnection ties the connection's life to the reader. The caller must close or
             // dispose the returned reader, or the connection stays open.
-            reader = cmd.ExecuteReader(CommandBehavior.CloseConnection);
-            return reader;
+            return cmd.ExecuteReader(CommandBehavior.CloseConnection);
         }
 
         /// <summary>
@@ -981,7 +978,7 @@ namespace Finacle_Import
             // True only when the reported count of affected rows is above zero. If the procedure
             // suppresses row counts, ExecuteNonQuery returns -1 and this reads as false even when
             // rows were removed.
-            retValue = Common.ConvertToInt(cmdLocal.ExecuteNonQuery()) > 0;
+            retValue = cmdLocal.ExecuteNonQuery() > 0;
             con.Close();
 
             return retValue;
